@@ -1,0 +1,39 @@
+using UnityEngine;
+using TMPro;
+
+/// <summary>
+/// Shows a number that changes over time from a Timer reset to a random start between 90 and 99,
+/// prefixed with "0".
+/// </summary>
+public class AnimatedSpeedManager : MonoBehaviour {
+
+	private TextMeshProUGUI fuelText;
+
+	Timer speed = Timer.NewTimer();
+
+	// Use this for initialization
+	void Start () {
+		fuelText = GetComponent<TextMeshProUGUI>();
+	
+	}
+
+	void OnEnable () {
+		speed.Reset(Utils.RandInt(90, 99));
+		// The scale of 2 changes how fast the timer value runs.
+		speed.SetScale(2f);
+
+		// Calls Update at once so the value shows on the first enabled frame.
+		Update();
+	}
+
+	void Update() {
+
+		int val = (int)speed.GetCurrentValue();
+
+		if(null != fuelText) {
+			fuelText.SetText("0" + val.ToString());
+		}
+	}
+
+
+}
