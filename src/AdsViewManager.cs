@@ -408,7 +408,7 @@ public class AdsViewManager : MonoBehaviour
                     GoogleAnalyticsWrapper.LogEvent(EventName.adRewardDelivered.ToString(),
                                                     ParamValue.rewardRewind.ToString());
 
-                    RewindAdapter.Rewind();
+                    RewindAdapter.Rewind(RewindAdapter.nodeIndex == 0, true);
                     break;
             }
         }

@@ -248,7 +248,7 @@ public class App42 : MonoBehaviour
 		return false;
 	}
 	
-	public void RunCustomCode(App42RequestType _requestType, JSONClass _payload, int _repeatOnExceptionTimes, string _requestId = null)
+	public void RunCustomCode(App42RequestType _requestType, JSONClass _payload = null, int _repeatOnExceptionTimes = 1, string _requestId = null)
 	{
 	}
 

@@ -19,7 +19,7 @@ public class ChoiceTextManager : MonoBehaviour {
 	private Sprite normalSprite;
 	private Button button;
 
-	public void Initialize (string _text, string _eventId, Button _onNavDownSelectable) {
+	public void Initialize (string _text, string _eventId, Button _onNavDownSelectable = null) {
 		this.eventId = _eventId;
 		this.text = gameObject.GetComponentInChildren<TextMeshProUGUI>();
 		this.text.SetText(_text);

@@ -57,7 +57,7 @@ public class DescentViewManager : MonoBehaviour {
 
 		hullDamageTimer.Reset(hullDamageDelay);
 
-		AudioManager.Instance.PlayEvent("descent");
+		AudioManager.Instance.PlayEvent("descent", false);
 
         // After viewLifeTime this screen is hidden and the transmission view is shown.
         Invoke ("OnDescentViewLeave", viewLifeTime);

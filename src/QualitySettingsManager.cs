@@ -29,7 +29,7 @@ public class QualitySettingsManager : MonoBehaviour
 		}
 
 		// Low quality or under 512 MB of memory halves texture resolution.
-		if (QualityIndex.Instance.GetIndex() == QualityType.Low || SystemInfo.systemMemorySize < 512)
+		if (QualityIndex.Instance.GetIndex() == QualityIndexType.Low || SystemInfo.systemMemorySize < 512)
 		{
 			QualitySettings.masterTextureLimit = 1;
 		}

@@ -102,7 +102,7 @@ public class StoryNode
         npcType = NpcType.System;
         choiceAvailable = false;
         timerType = TimerType.NA;
-        gameStatusType = GameStatusType.Active;
+        gameStatusType = GameStatusType.NA;
         timerNotice = new string[Language.Instance.GetLanguageCount()];
         timerOption = new string[Language.Instance.GetLanguageCount()];
         bioType = BioType.NA;

@@ -42,7 +42,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
                 // rebuilt and the list does not move for it.
                 if (storyHistory.Step.node != null) {
                     if (storyHistory.Step.node.type == StoryNodeType.Chat) {
-                        if (storyHistory.Step.node.bioType != StoryBioType.None) {
+                        if (storyHistory.Step.node.bioType != BioType.NA) {
                             historyCommInstance = Instantiate(commBioPrefab[scaleIndex]) as GameObject;
                             historyCommInstance.transform.SetParent(commParentTransformTheirs, false);
                             historyCommInstance.GetComponent<CommBioManager>().Initialize(
@@ -260,9 +260,10 @@ public partial class TransmissionViewManager : MonoBehaviour {
 
                 Timer.ResumeAll();
                 UpdateStory();
-                // After a comm is shown, the story runs a fixed chain, one step per frame: mood or
-                // score music, ownership check, cloud sync, purchase check, ad, and then Birth.
-                if (storyManager.Step.type == StoryStepType.CommShowCompleted) {
+                // A step on a new node starts as ScoreChangeCheck, and the story runs a fixed chain,
+                // one step per frame: mood or score music, ownership check, cloud sync, purchase
+                // check, ad, and then Birth.
+                if (storyManager.Step.type == StoryStepType.ScoreChangeCheck) {
 					if (storyManager.Step.node.moodTrackId >= 0) {
 						// A mood track, if the node has one, takes priority over the node's score
 						// track.

@@ -461,7 +461,7 @@ void UpdateStory()
                 previousReplyWasForTheirs = true;
                 previousReplyWasSystem = true;
             }
-            else if (storyManager.Step.node.type == StoryNodeType.MetaSample && storyManager.Step.node.sampleType == SampleType.NpcComm)
+            else if (storyManager.Step.node.type == StoryNodeType.MetaSample && storyManager.Step.node.sampleType == SampleType.Image)
             {
                 // The sample counts as received as soon as its comm appears, before the image is
                 // decoded or viewed.

@@ -28,7 +28,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
         onResetInitializationPerformed = true;
     }
 
-    private void DestroyChoices(bool _blinkAnimation) {
+    private void DestroyChoices(bool _blinkAnimation = false) {
         StartCoroutine(ChoiceDisappear(transmissionOffsetOnChoiceEvents[scaleIndex], _blinkAnimation));
     }
 

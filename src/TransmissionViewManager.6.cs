@@ -189,7 +189,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
 				Save.Active.ResetHistoryListFromFull ();
 			else {
 				Save.Active.ResetHistoryList ();
-				AddNodeToHistory ("rewindnotice", rewindNoticeOffset[scaleIndex]);
+				AddNodeToHistory ("rewindnotice", rewindNoticeOffset[scaleIndex], -1);
 			}
 
 			DOTween.KillAll (false);

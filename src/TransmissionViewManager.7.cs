@@ -5,20 +5,7 @@ using System.Collections;
 /// Handlers here resume the story after overlay screens; most story steps only advance when the
 /// current step matches, so a stale or repeated event leaves the step unchanged.
 /// </summary>
-public class TransmissionViewManager : MonoBehaviour {
-
-    public GameObject mainView;
-    public FaderManager fader;
-
-    public GameObject popupTutorialSkipDialogue;
-    public GameObject popupTutorialArchive;
-    public GameObject popupTutorialTimers;
-    public GameObject popupTutorialRewind;
-
-    CommGameOverManager commGameOverManagerInstance;
-
-	private const float timingMinTime = 0.1f;
-    private Story storyManager;
+public partial class TransmissionViewManager : MonoBehaviour {
 
     public static bool firstMasterAlarmInProgress = false;
 

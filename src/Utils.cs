@@ -101,7 +101,7 @@ public class Utils
     /// the minutes and seconds pieces, so hours off with minutes on gives ":05". Each piece reads
     /// DateTime.Now again, so the pieces can come from different moments.
     /// </summary>
-    public static string GetSystemTimeHMS(bool _includeHours, bool _includeMinutes, bool _includeSeconds)
+    public static string GetSystemTimeHMS(bool _includeHours = true, bool _includeMinutes = true, bool _includeSeconds = false)
     {
         string time = string.Empty;
 

@@ -1,0 +1,9 @@
+/// <summary>
+/// Kind of sound an AudioSourcePlayer plays.
+/// </summary>
+public enum AudioSourceType
+{
+    MusicScore,
+    MusicEvent,
+    Sfx,
+}

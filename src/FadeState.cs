@@ -1,0 +1,9 @@
+/// <summary>
+/// State of a FaderManager fade.
+/// </summary>
+public enum FadeState
+{
+    Transparent,
+    Opaque,
+    Busy,
+}

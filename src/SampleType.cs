@@ -1,0 +1,10 @@
+/// <summary>
+/// Kind of recovered sample a sample node carries.
+/// </summary>
+public enum SampleType
+{
+    Image,
+    NpcComm,
+    Sound,
+    Video,
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Screen a purchase, ad or sign-in view was opened from.
+/// </summary>
+public enum ScreenName
+{
+    ScreenMainView,
+    ScreenTransmissionView,
+}

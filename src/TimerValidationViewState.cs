@@ -1,0 +1,10 @@
+/// <summary>
+/// Outcome of the server time check in TimerValidationViewManager.
+/// </summary>
+public enum TimerValidationViewState
+{
+    Idle,
+    App42Succces,
+    App42TimerReset,
+    App42Exception,
+}

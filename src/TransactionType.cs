@@ -1,0 +1,11 @@
+/// <summary>
+/// What a purchase buys.
+/// </summary>
+public enum TransactionType
+{
+    None,
+    FullUnlock,
+    FullUnlockPriceCut,
+    RemoveAds,
+    RestorePurchases,
+}
