@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
 
@@ -14,6 +15,10 @@ public static partial class Scenes
     public static void Register()
     {
         Player.RegisterScene(First, BuildStart);
+        Player.RegisterScene("SceneLoading", BuildLoading);
+        Player.RegisterScene("SceneBriefing", BuildBriefing);
+        Player.RegisterScene("SceneLoadingSatlink", BuildLoadingSatlink);
+        Player.RegisterScene("SceneMain", BuildMain);
     }
 
     // Helpers --------------------------------------------------------------------------------
@@ -32,6 +37,38 @@ public static partial class Scenes
     public static T Add<T>(string name, Transform parent = null, bool active = true) where T : Component
     {
         return New(name, parent, active).AddComponent<T>();
+    }
+
+    /// <summary>
+    /// Fills each public field of c that is still null with a new blank object of the field's
+    /// type, a child of c's object named after the field: a GameObject (inactive), a component of
+    /// the engine (on an active child), a game component (on an inactive child), or an empty list.
+    /// </summary>
+    public static T Fill<T>(T c) where T : Component
+    {
+        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+        {
+            if (f.GetValue(c) != null)
+            {
+                continue;
+            }
+            Type t = f.FieldType;
+            if (t == typeof(GameObject))
+            {
+                f.SetValue(c, New(f.Name, c.transform, false));
+            }
+            else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
+            {
+                bool engine = t.Assembly == typeof(GameObject).Assembly;
+                GameObject go = New(f.Name, c.transform, engine);
+                f.SetValue(c, t == typeof(Transform) || t == typeof(RectTransform) ? go.transform : go.AddComponent(t));
+            }
+            else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                f.SetValue(c, Activator.CreateInstance(t));
+            }
+        }
+        return c;
     }
 
     public static GameObject Prefab(string name)

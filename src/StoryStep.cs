@@ -32,7 +32,8 @@ public class StoryStep
     public Timer        timer;
 
     /// <summary>
-    /// A new step starts as ScoreChangeCheck with no node; callers are expected to set both.
+    /// A new step starts as ScoreChangeCheck with no node. Callers set the node; StepForward keeps
+    /// the type, so a step on a new node first runs the chain in TransmissionViewManager.Update.
     /// </summary>
     public StoryStep()
     {
