@@ -77,8 +77,8 @@ public static partial class Scenes
         tvm.deathMood = Add<Image>("DeathMood", canvas, false);
 
         // The relays and the crosses of the moon view.
-        tvm.lroc02Manager = Fill(Add<LROCManager>("Lroc02", root));
-        tvm.lroc03Manager = Fill(Add<LROCManager>("Lroc03", root));
+        tvm.lroc02Manager = Relay("Lroc02", root);
+        tvm.lroc03Manager = Relay("Lroc03", root);
         tvm.lrocsManager = Fill(Add<LROCSManager>("Lrocs", root, false));
         tvm.lrocsManager.lroc2 = tvm.lroc02Manager;
         tvm.lrocsManager.lroc3 = tvm.lroc03Manager;
@@ -129,6 +129,16 @@ public static partial class Scenes
         }
     }
 
+    // A relay marker with no path to move along (the moon's paths are drawn by nothing here).
+    private static LROCManager Relay(string name, Transform parent)
+    {
+        LROCManager relay = Add<LROCManager>(name, parent, false);
+        relay.activeImage = Add<Image>("ActiveImage", relay.transform);
+        relay.inactiveImage = Add<Image>("InactiveImage", relay.transform);
+        relay.glowImage = Add<Image>("GlowImage", relay.transform);
+        return relay;
+    }
+
     private static GameObject[] Scaled(System.Func<int, GameObject> make)
     {
         return Enumerable.Range(0, TransmissionScales).Select(make).ToArray();
@@ -153,13 +163,15 @@ public static partial class Scenes
         return Enumerable.Range(0, NpcIcons).Select(i => new Sprite { name = "npcIconSD" + i }).ToArray();
     }
 
-    // A bubble of the feed: placed low in the transmission, with a height that the list moves by.
+    // A bubble of the feed: placed low in the transmission, with no height until the layout has
+    // fitted it to its text.
     private static GameObject CommPrefab(string name, int scale)
     {
         GameObject prefab = Prefab(name + scale);
         RectTransform rect = (RectTransform)prefab.transform;
         rect.anchoredPosition = new Vector2(0.0f, -600.0f);
-        rect.sizeDelta = new Vector2(800.0f, 60.0f);
+        rect.sizeDelta = new Vector2(800.0f, 0.0f);
+        prefab.AddComponent<CommFitter>();
         prefab.AddComponent<CanvasGroup>();
         prefab.AddComponent<LayoutElement>();
         prefab.AddComponent<RectTransformAnchoredPosExt>();
@@ -281,5 +293,30 @@ public static partial class Scenes
         prefab.AddComponent<LayoutElement>();
         prefab.AddComponent<ChoiceRewindManager>();
         return prefab;
+    }
+}
+
+/// <summary>
+/// Stands in for the layout that fits a bubble to its text: once a frame has run, a bubble with no
+/// height yet takes one line height for every 60 characters of its texts.
+/// </summary>
+public class CommFitter : MonoBehaviour
+{
+    private const float LineHeight = 30.0f;
+    private const int LineLength = 60;
+
+    private void LateUpdate()
+    {
+        RectTransform rect = (RectTransform)transform;
+        if (rect.sizeDelta.y > 0.0f)
+        {
+            return;
+        }
+        int lines = 0;
+        foreach (TextMeshProUGUI text in GetComponentsInChildren<TextMeshProUGUI>())
+        {
+            lines += (text.text.Length + LineLength - 1) / LineLength;
+        }
+        rect.sizeDelta = new Vector2(rect.sizeDelta.x, (lines > 0 ? lines : 1) * LineHeight);
     }
 }
