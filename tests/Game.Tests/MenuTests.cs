@@ -1,5 +1,4 @@
 using System.IO;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -10,19 +9,21 @@ public class MenuTests
     {
         using (Play play = new Play())
         {
+            string saves = Path.Combine(play.Data, "zarya1_saves.json");
             SceneManager.LoadScene("SceneLoadingSatlink");
-            play.Run("wait 0.1");
-            string printed = play.Run("wait 10", "screen");
-            System.Console.WriteLine(printed);
-            Assert.Contains("scene: SceneMain", printed);
-            Assert.Contains("button: ButtonIncomingTransmission:", printed);
+            Assert.Contains("scene: SceneLoadingSatlink", play.Run("wait 0.1"));
+            string menu = play.Run("wait 8", "screen");
+            Assert.Contains("scene: SceneMain", menu);
+            Assert.Contains("button: ButtonIncomingTransmission:", menu);
+            Assert.Equal(FadeState.Transparent, Play.Find<FaderManager>("Fader").GetFaderState());
 
             Assert.Contains("button: ButtonYes", play.Run("click ButtonBack", "screen"));
             Assert.DoesNotContain("ButtonYes", play.Run("click ButtonNo", "screen"));
+            Assert.False(File.Exists(saves));
 
             play.Run("click ButtonBack", "click ButtonYes", "wait 1");
             Assert.True(play.Session.Ended);
-            Assert.NotEmpty(Directory.GetFiles(play.Data, "*", SearchOption.AllDirectories));
+            Assert.True(File.Exists(saves));
         }
     }
 }
