@@ -118,8 +118,12 @@ public static partial class Scenes
         Button footerExtras = MakeButton("ButtonExtras", footer, "Extras", common.OnExtrasClick);
         common.footerExtrasButton = footerExtras.gameObject;
         common.footerExtrasDivider = New("ExtrasDivider", footer);
-        common.footerContinueButton = MakeButton("ButtonFooterContinue", footer, "Continue", null).gameObject;
-        common.footerContinueDivider = New("ContinueDivider", footer);
+        Button footerArchive = MakeButton("ButtonArchive", footer, "Archive", null, false);
+        GameObject footerArchiveDivider = New("ArchiveDivider", footer, false);
+        Button footerContinue = MakeButton("ButtonContinue", footer, "Continue", null, false);
+        common.footerContinueButton = footerContinue.gameObject;
+        common.footerContinueDivider = New("ContinueDivider", footer, false);
+        common.footerContinueDivider.AddComponent<Image>();
         common.buttonConnection = MakeButton("ButtonConnection", footer, "Connection", common.OnConnectionClick, false).gameObject;
         common.buttonConnectionDivider = New("ConnectionDivider", footer, false);
 
@@ -165,11 +169,12 @@ public static partial class Scenes
         main.transmissionButton = incoming.gameObject;
         main.transmissionButtonManager = incoming.gameObject.AddComponent<IncomingButtonManager>();
 
-        main.archiveButton = MakeButton("ButtonArchive", menu, "Archive", null, false).gameObject;
-        main.archiveButtonDivider = New("ArchiveDivider", menu, false);
-        main.buttonContinue = MakeButton("ButtonContinue", menu, "Continue", null, false).gameObject;
-        main.buttonContinueDivider = New("ContinueDivider", menu, false);
-        main.buttonContinueDivider.AddComponent<Image>();
+        // The footer's archive and continue buttons: the menu hides them, the transmission view
+        // shows them.
+        main.archiveButton = footerArchive.gameObject;
+        main.archiveButtonDivider = footerArchiveDivider;
+        main.buttonContinue = footerContinue.gameObject;
+        main.buttonContinueDivider = common.footerContinueDivider;
 
         main.popupExit = Popup("PopupExit", menu, "Exit the game?",
             MakeButton("ButtonYes", null, "Yes", main.OnExitPopupYes),
@@ -198,10 +203,13 @@ public static partial class Scenes
         transmission.buttonContinue = main.buttonContinue.GetComponent<Button>();
         transmission.buttonContinueDivider = main.buttonContinueDivider.GetComponent<Image>();
         transmission.footerBackButton = footerBack;
+        transmission.footerArchiveButton = footerArchive;
         transmission.footerExtrasButton = footerExtras;
         transmission.footerProfilesButton = footerSaves;
         transmission.footerSettingsButton = footerSettings;
         Fill(transmission);
+        footerArchive.onClick.AddListener(transmission.OnArchiveOpenIntentWithBlock);
+        footerContinue.onClick.AddListener(transmission.OnContinueClick);
         main.transmissionView = transmissionView;
 
         SceneMainManager scene = Add<SceneMainManager>("SceneMainManager", null, false);
