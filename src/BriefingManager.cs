@@ -78,7 +78,7 @@ public class BriefingManager : MonoBehaviour {
         // Every page must have an AnimatedBriefingText child, because Update reads pagesText for
         // the current page each frame.
         for (int i = 0; i < pages.Count; i++) {
-            pagesText.Add(pages[i].GetComponentInChildren<AnimatedBriefingText>());
+            pagesText.Add(pages[i].GetComponentInChildren<AnimatedBriefingText>(true));
         }
 
         // Only show the first page on awake

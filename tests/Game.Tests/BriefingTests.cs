@@ -1,0 +1,68 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text.Json;
+using Xunit;
+
+public class BriefingTests : IDisposable
+{
+    // The save stays in memory from one Session to the next; a new start reads it afresh.
+    public BriefingTests()
+    {
+        Dispose();
+    }
+
+    public void Dispose()
+    {
+        typeof(SaveManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+    }
+
+    // The intro ends after 1 + 4.75 + 1 + 5 + 3.5 s; the loading scene waits 0.5 s, fills its bar
+    // for 4 s and fades the music for 0.5 s; the mail button shows 2 s after the briefing opens.
+    private const string ToLoading = "wait 15.5";
+    private const string ToBriefing = "wait 5.5";
+    private const string ToMail = "wait 2.5";
+
+    // A page types a character each time its 0.02 s timer fires, that is every second frame;
+    // Next takes a click a second at most.
+    private static string ToPageEnd(int page)
+    {
+        double seconds = 1.0 + Strings.Instance.GetString(143 + page).Length * Math.Ceiling(0.02 / Session.FrameTime) * Session.FrameTime;
+        return "wait " + seconds.ToString(CultureInfo.InvariantCulture);
+    }
+
+    // Opens the mail (2.25 s of scan, then the panel), pages through the four pages and erases
+    // them (3.15 s of hiding and fading before the load).
+    private static string ReadAndErase(Play play)
+    {
+        return play.Run(ToLoading, ToBriefing, ToMail, "click MailButton", "wait 2.5", ToPageEnd(0),
+            "click NextButton", ToPageEnd(1), "click NextButton", ToPageEnd(2), "click NextButton", ToPageEnd(3),
+            "click EraseButton", "wait 3.5", "screen");
+    }
+
+    [Fact]
+    public void FirstRunReadsTheBriefingErasesItAndSavesItCompleted()
+    {
+        using (Play play = new Play())
+        {
+            string printed = ReadAndErase(play).Replace("\r", "");
+            Assert.Equal("scene: SceneLoading\nscene: SceneBriefing\nscene: SceneLoadingSatlink\nscene: SceneLoadingSatlink\n", printed);
+            play.Run("quit");
+            JsonElement saves = JsonDocument.Parse(File.ReadAllText(Path.Combine(play.Data, "zarya1_saves.json"))).RootElement;
+            JsonElement active = saves.GetProperty("saves")[int.Parse(saves.GetProperty("active").GetString())];
+            Assert.Equal("1", active.GetProperty("briefingCompleted").GetString());
+        }
+    }
+
+    [Fact]
+    public void LaterRunGoesFromLoadingStraightToSatlink()
+    {
+        using (Play play = new Play())
+        {
+            ReadAndErase(play);
+            play.Restart();
+            Assert.Equal("scene: SceneLoading\nscene: SceneLoadingSatlink\n", play.Run(ToLoading, "wait 1").Replace("\r", ""));
+        }
+    }
+}
