@@ -203,6 +203,7 @@ public static partial class Scenes
         transmission.footerSettingsButton = footerSettings;
         Fill(transmission);
         main.transmissionView = transmissionView;
+        BuildMainStore(main, common, transmission);
 
         SceneMainManager scene = Add<SceneMainManager>("SceneMainManager", null, false);
         scene.mainView = mainView;

@@ -152,5 +152,7 @@ public static partial class Scenes
         intro.logoDeveloperCanvasGroup.alpha = 0.0f;
         intro.logoPublisherCanvasGroup.alpha = 0.0f;
         intro.gameSplashCanvasGroup.alpha = 0.0f;
+
+        BuildStartStore();
     }
 }

@@ -1,0 +1,64 @@
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class StoreTests
+{
+    public StoreTests()
+    {
+        // Each start of the game is a new process: the listeners that the last session's objects
+        // left in the event manager, and its quitting flag, do not outlive it.
+        typeof(EventManager).GetField("eventManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        AppManager.isQuitting = false;
+    }
+
+    private static CommonViewManager EnterMain(Play play)
+    {
+        SceneManager.LoadScene("SceneLoadingSatlink");
+        play.Run("wait 10");
+        Assert.Equal("SceneMain", Player.SceneName);
+        return Play.Find<CommonViewManager>("CommonView");
+    }
+
+    [Fact]
+    public void UnlockNowEndsInTheStoreNotAvailablePopupAndUnlocksNothing()
+    {
+        using (Play play = new Play())
+        {
+            CommonViewManager common = EnterMain(play);
+            common.popupUnlockIap.SetActive(true);
+            play.Run("wait 1", "click ButtonUnlockNow", "wait 3");
+
+            string screen = play.Run("screen");
+            Assert.Contains("text: Message: " + Strings.Instance.GetString("pmterror006"), screen);
+            Assert.Equal(PurchaseManagerState.Idle, PurchaseManager.Instance.GetState());
+            Assert.Empty(PurchaseManager.Instance.GetValidatedPurchases());
+            Assert.False(SaveManager.Instance.IsPriceCut());
+
+            play.Run("click ButtonClose", "wait 2");
+            Assert.False(common.popupUnlockIap.activeSelf);
+            Assert.Contains("button: ButtonIncomingTransmission:", play.Run("screen"));
+        }
+    }
+
+    [Fact]
+    public void WatchAdWithNoAdEndsInTheAdFailedPopupAndGivesNoReward()
+    {
+        using (Play play = new Play())
+        {
+            CommonViewManager common = EnterMain(play);
+            bool rewarded = false;
+            EventManager.Instance.StartListening("OnFastForwardConfirm", () => rewarded = true);
+            AdsViewManager.SetPlayerAdViewPreludeActionType(PlayerAdViewPreludeActionType.FastForward);
+            common.popupUnlockCombo.SetActive(true);
+            play.Run("wait 1", "click ButtonWatchAd", "wait 3");
+
+            Assert.Contains("text: Message: " + Strings.Instance.GetString("adfailed"), play.Run("screen"));
+
+            play.Run("click ButtonClose", "wait 2");
+            Assert.False(rewarded);
+            Assert.Contains("button: ButtonIncomingTransmission:", play.Run("screen"));
+        }
+    }
+}
