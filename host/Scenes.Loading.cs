@@ -9,12 +9,12 @@ public static partial class Scenes
 {
     // The strings of the briefing's labels: the four pages, then Next, Erase, the scan and the
     // erase captions and the mail button.
-    private static readonly int[] BriefingPageStrings = { 143, 144, 145, 146 };
-    private const int NextString = 149;
-    private const int EraseString = 150;
-    private const int ScanningString = 151;
-    private const int ErasingString = 152;
-    private const int MailString = 153;
+    private static readonly int[] BriefingPageStrings = { 51, 52, 53, 54 };
+    private const int NextString = 48;
+    private const int EraseString = 47;
+    private const int ScanningString = 45;
+    private const int ErasingString = 46;
+    private const int MailString = 49;
 
     private static FaderManager Fader(Transform parent)
     {

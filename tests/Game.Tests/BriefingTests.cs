@@ -1,23 +1,11 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using System.Text.Json;
 using Xunit;
 
-public class BriefingTests : IDisposable
+public class BriefingTests
 {
-    // The save stays in memory from one Session to the next; a new start reads it afresh.
-    public BriefingTests()
-    {
-        Dispose();
-    }
-
-    public void Dispose()
-    {
-        typeof(SaveManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-    }
-
     // The intro ends after 1 + 4.75 + 1 + 5 + 3.5 s; the loading scene waits 0.5 s, fills its bar
     // for 4 s and fades the music for 0.5 s; the mail button shows 2 s after the briefing opens.
     private const string ToLoading = "wait 15.5";
@@ -28,7 +16,7 @@ public class BriefingTests : IDisposable
     // Next takes a click a second at most.
     private static string ToPageEnd(int page)
     {
-        double seconds = 1.0 + Strings.Instance.GetString(143 + page).Length * Math.Ceiling(0.02 / Session.FrameTime) * Session.FrameTime;
+        double seconds = 1.0 + Strings.Instance.GetString(51 + page).Length * Math.Ceiling(0.02 / Session.FrameTime) * Session.FrameTime;
         return "wait " + seconds.ToString(CultureInfo.InvariantCulture);
     }
 

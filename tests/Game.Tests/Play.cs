@@ -1,8 +1,12 @@
 // Helpers for the tests: a fresh session in a temporary persistent folder, driven by the host's
 // own commands with game time only.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -14,10 +18,27 @@ public sealed class Play : IDisposable
     public readonly StringWriter Output = new StringWriter();
     public Session Session;
 
+    // The game's static fields as a new process has them, so that each session starts afresh.
+    private static readonly Dictionary<FieldInfo, object> statics = typeof(SaveManager).Assembly.GetTypes()
+        .Where(t => !t.IsGenericTypeDefinition)
+        .SelectMany(t => { RuntimeHelpers.RunClassConstructor(t.TypeHandle); return t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic); })
+        .Where(f => !f.IsLiteral && !f.IsInitOnly)
+        .ToDictionary(f => f, f => f.GetValue(null));
+
     public Play(string data = null)
     {
         Data = data ?? Path.Combine(Path.GetTempPath(), "radio-test-" + Guid.NewGuid().ToString("N"));
+        NewStart();
         Session = new Session(Data, Output);
+    }
+
+    // Empty collections come back new, as their initializers made them.
+    private static void NewStart()
+    {
+        foreach (KeyValuePair<FieldInfo, object> s in statics)
+        {
+            s.Key.SetValue(null, s.Value is ICollection c && c.Count == 0 && !(c is Array) ? Activator.CreateInstance(c.GetType()) : s.Value);
+        }
     }
 
     /// <summary>Runs the commands and returns what they printed.</summary>
@@ -35,6 +56,7 @@ public sealed class Play : IDisposable
     public void Restart()
     {
         Session.End();
+        NewStart();
         Session = new Session(Data, Output);
     }
 
