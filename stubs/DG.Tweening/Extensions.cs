@@ -42,10 +42,11 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
-        // Jumps to the end value and calls OnComplete.
-        public static void Complete(this Tween t) { t.DoComplete(); }
+        // Jumps to the end value and calls OnComplete. Both are called on tweens that were never
+        // made, too: like any extension method they do nothing on a null tween.
+        public static void Complete(this Tween t) { if (t != null) t.DoComplete(); }
 
-        public static void Kill(this Tween t, bool complete = false) { t.DoKill(complete); }
+        public static void Kill(this Tween t, bool complete = false) { if (t != null) t.DoKill(complete); }
     }
 
     public static class ShortcutExtensions
