@@ -211,6 +211,7 @@ public static partial class Scenes
         footerArchive.onClick.AddListener(transmission.OnArchiveOpenIntentWithBlock);
         footerContinue.onClick.AddListener(transmission.OnContinueClick);
         main.transmissionView = transmissionView;
+        BuildMainStore(main, common, transmission);
 
         SceneMainManager scene = Add<SceneMainManager>("SceneMainManager", null, false);
         scene.mainView = mainView;
