@@ -1,18 +1,9 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 public class StoreTests
 {
-    public StoreTests()
-    {
-        // Each start of the game is a new process: the listeners that the last session's objects
-        // left in the event manager, and its quitting flag, do not outlive it.
-        typeof(EventManager).GetField("eventManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        AppManager.isQuitting = false;
-    }
-
     private static CommonViewManager EnterMain(Play play)
     {
         SceneManager.LoadScene("SceneLoadingSatlink");
