@@ -53,8 +53,6 @@ namespace UnityEngine.EventSystems
         /// <summary>Whether navigation (move, submit, cancel) events are sent. The host's input may read it.</summary>
         public bool sendNavigationEvents = true;
 
-        public GameObject firstSelectedGameObject;
-
         /// <summary>The enabled event system of the scene, or null when there is none.</summary>
         public static EventSystem current
         {
@@ -76,11 +74,6 @@ namespace UnityEngine.EventSystems
         public GameObject currentSelectedGameObject
         {
             get { return selected; }
-        }
-
-        public bool alreadySelecting
-        {
-            get { return selecting; }
         }
 
         protected virtual void OnEnable()
@@ -162,12 +155,8 @@ namespace UnityEngine.EventSystems
     {
     }
 
-    /// <summary>The input module of a scene; here it only sits on its object with its button names.</summary>
+    /// <summary>The input module of a scene; here it only sits on its object.</summary>
     public class StandaloneInputModule : PointerInputModule
     {
-        public string horizontalAxis = "Horizontal";
-        public string verticalAxis = "Vertical";
-        public string submitButton = "Submit";
-        public string cancelButton = "Cancel";
     }
 }

@@ -98,11 +98,6 @@ namespace UnityEngine.Purchasing
         public string receipt { get; internal set; }
 
         public string transactionID { get; internal set; }
-
-        public bool hasReceipt
-        {
-            get { return !string.IsNullOrEmpty(receipt); }
-        }
     }
 
     public class ProductCollection
@@ -122,11 +117,6 @@ namespace UnityEngine.Purchasing
         public Product WithID(string id)
         {
             return products.FirstOrDefault(p => p.definition.id == id);
-        }
-
-        public Product WithStoreSpecificID(string id)
-        {
-            return products.FirstOrDefault(p => p.definition.storeSpecificId == id);
         }
     }
 

@@ -27,7 +27,6 @@ namespace UnityEngine.UI
 
         public MovementType movementType = MovementType.Elastic;
         public RectTransform content;
-        public bool horizontal = true;
         public bool vertical = true;
 
         /// <summary>
@@ -35,8 +34,6 @@ namespace UnityEngine.UI
         /// so values a little outside 0..1 (as an elastic scroll gives) stay as they are.
         /// </summary>
         public float verticalNormalizedPosition;
-
-        public float horizontalNormalizedPosition;
     }
 
     public class LayoutElement : UIBehaviour

@@ -159,12 +159,5 @@ namespace UnityEngine.UI
             get { return current; }
             set { current = Mathf.Clamp(value, min, max); }
         }
-
-        /// <summary>The value mapped to 0..1 between minValue and maxValue.</summary>
-        public float normalizedValue
-        {
-            get { return max == min ? 0.0f : (current - min) / (max - min); }
-            set { this.value = Mathf.Lerp(min, max, value); }
-        }
     }
 }

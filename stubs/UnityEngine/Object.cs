@@ -313,28 +313,7 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in Player.SceneObjects())
-            {
-                if (go.tag == tag && go.activeInHierarchy)
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
 
-        public void SendMessage(string methodName)
-        {
-            foreach (Component c in components.ToArray())
-            {
-                if (c is MonoBehaviour mb)
-                {
-                    Player.Call(mb, methodName);
-                }
-            }
-        }
     }
 
     public class Component : Object
@@ -477,16 +456,6 @@ namespace UnityEngine
             get { return parentTransform == null ? this : parentTransform.root; }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public IEnumerator GetEnumerator()
         {
             return children.ToArray().GetEnumerator();
@@ -515,29 +484,6 @@ namespace UnityEngine
                 position = world;
             }
             Player.Refresh(gameObject);
-        }
-
-        public void SetAsLastSibling()
-        {
-            if (parentTransform != null)
-            {
-                parentTransform.children.Remove(this);
-                parentTransform.children.Add(this);
-            }
-        }
-
-        public void SetAsFirstSibling()
-        {
-            if (parentTransform != null)
-            {
-                parentTransform.children.Remove(this);
-                parentTransform.children.Insert(0, this);
-            }
-        }
-
-        public int GetSiblingIndex()
-        {
-            return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
         }
 
         public Vector3 position
@@ -632,10 +578,7 @@ namespace UnityEngine
     {
         public Vector2 anchoredPosition;
         public Vector2 sizeDelta = new Vector2(100.0f, 100.0f);
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
-        public Vector2 offsetMin;
         public Vector2 offsetMax;
 
         public Rect rect
