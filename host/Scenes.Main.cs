@@ -208,6 +208,7 @@ public static partial class Scenes
         transmission.footerProfilesButton = footerSaves;
         transmission.footerSettingsButton = footerSettings;
         Fill(transmission);
+        transmission = BuildTransmissionView(transmission);
         footerArchive.onClick.AddListener(transmission.OnArchiveOpenIntentWithBlock);
         footerContinue.onClick.AddListener(transmission.OnContinueClick);
         main.transmissionView = transmissionView;

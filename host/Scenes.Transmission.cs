@@ -18,7 +18,7 @@ public static partial class Scenes
         "panelLog", "fader", "archiveButton", "archiveButtonDivider", "popupTutorialSkipDialogue",
         "popupTutorialArchive", "popupTutorialTimers", "popupTutorialRewind", "imageEffectsCommonViewCameraVFX",
         "commonViewCamera", "commonViewCanvas", "footerBackButton", "footerArchiveButton", "footerExtrasButton",
-        "footerProfilesButton", "footerSettingsButton", "postDescentView", "postDescentViewCanvasGroup",
+        "footerProfilesButton", "footerSettingsButton", "buttonContinue", "buttonContinueDivider", "postDescentView", "postDescentViewCanvasGroup",
         "postDescentViewManager"
     };
 
@@ -27,9 +27,24 @@ public static partial class Scenes
 
     private const int NpcIcons = 7;
 
-    public static void BuildTransmissionView(TransmissionViewManager tvm)
+    /// <summary>
+    /// Builds the transmission view on the manager that BuildMain made, and returns the manager to
+    /// wire further: the manager hides its view through its parent, so one made on the view's root
+    /// is moved, with its fields, to a child of the root.
+    /// </summary>
+    public static TransmissionViewManager BuildTransmissionView(TransmissionViewManager made)
     {
-        ClearBlankFields(tvm);
+        TransmissionViewManager tvm = made;
+        if (made.transform.parent == null)
+        {
+            tvm = Add<TransmissionViewManager>("TransmissionViewManager", made.transform);
+            foreach (FieldInfo f in typeof(TransmissionViewManager).GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                f.SetValue(tvm, f.GetValue(made));
+            }
+            Object.Destroy(made);
+        }
+        ClearBlankFields(tvm, made.transform);
         Transform root = tvm.transform;
 
         tvm.transmissionViewCanvas = Add<Canvas>("TransmissionCanvas", root);
@@ -62,11 +77,6 @@ public static partial class Scenes
         tvm.preludeCanvasGroup.alpha = 0.0f;
         tvm.preludeSlider = Add<Slider>("PreludeSlider", tvm.preludeCanvasGroup.transform);
         tvm.sliderHandle = Add<Image>("SliderHandle", tvm.preludeSlider.transform);
-
-        tvm.buttonContinue = Add<Button>("ButtonContinue", canvas, false);
-        tvm.buttonContinue.gameObject.AddComponent<Image>();
-        tvm.buttonContinue.onClick.AddListener(tvm.OnContinueClick);
-        tvm.buttonContinueDivider = Add<Image>("ButtonContinueDivider", canvas, false);
 
         tvm.reconstructionCanvasGroup = Add<CanvasGroup>("Reconstruction", canvas, false);
         tvm.reconstructionSlider = Add<Slider>("ReconstructionSlider", tvm.reconstructionCanvasGroup.transform);
@@ -112,16 +122,18 @@ public static partial class Scenes
         tvm.choiceSidePrefab.AddComponent<ChoiceSideManager>();
 
         Fill(tvm);
+        return tvm;
     }
 
-    // Drops the blank objects that a generic Fill may have made for the fields built here.
-    private static void ClearBlankFields(TransmissionViewManager tvm)
+    // Drops the blank objects that a generic Fill of the manager on owner may have made for the
+    // fields built here.
+    private static void ClearBlankFields(TransmissionViewManager tvm, Transform owner)
     {
         foreach (FieldInfo f in typeof(TransmissionViewManager).GetFields(BindingFlags.Instance | BindingFlags.Public))
         {
             Object value = f.GetValue(tvm) as Object;
             GameObject go = value is GameObject g ? g : value is Component c ? c.gameObject : null;
-            if (go != null && !TransmissionShared.Contains(f.Name) && go.name == f.Name && go.transform.parent == tvm.transform)
+            if (go != null && !TransmissionShared.Contains(f.Name) && go.name == f.Name && go.transform.parent == owner)
             {
                 Object.Destroy(go);
                 f.SetValue(tvm, null);

@@ -1,0 +1,81 @@
+using System.Reflection;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class TransmissionTests
+{
+    public TransmissionTests()
+    {
+        NewProcess();
+    }
+
+    // Each start of the game is a new process: the last session's listeners, quitting flag and
+    // save in memory do not outlive it, and the save is read afresh from the persistent folder.
+    private static void NewProcess()
+    {
+        typeof(EventManager).GetField("eventManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(SaveManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        AppManager.isQuitting = false;
+    }
+
+    private static string ToTransmission(Play play)
+    {
+        SceneManager.LoadScene("SceneLoadingSatlink");
+        return play.Run("wait 8", "click ButtonIncomingTransmission");
+    }
+
+    [Fact]
+    public void MessagesArriveInOrderAndTheChosenBranchFollowsWithItsFlag()
+    {
+        using (Play play = new Play())
+        {
+            ToTransmission(play);
+            Assert.Contains("text: NpcText: Base, this is Sarge. We have landed.", play.Run("wait 2", "screen"));
+
+            string choice = play.Run("wait 12", "screen");
+            Assert.True(choice.IndexOf("text: NpcName: Chase\ntext: NpcText: Tracks ahead.") >= 0, choice);
+            Assert.True(choice.IndexOf("Tracks ahead.") < choice.IndexOf("text: NpcName: Sarge\ntext: NpcText: Follow the tracks or stay at the lander?"));
+            Assert.Contains("button: ChoiceTrapezoidText1(Clone): Follow the tracks.", choice);
+            Assert.Contains("button: ChoiceSquaredText1(Clone): Stay at the lander.", choice);
+
+            string after = play.Run("click Follow the tracks.", "wait 10", "screen");
+            Assert.Contains("text: ChoiceText: Follow the tracks.", after);
+            Assert.Contains("text: NpcText: Following them. We found a cave.", after);
+            Assert.Contains("text: NpcText: The cave goes deep.", after);
+            Assert.DoesNotContain("Staying put.", after);
+            Assert.DoesNotContain("We never saw that cave.", after);
+            Assert.DoesNotContain("button: ChoiceSquaredText1(Clone): Stay at the lander.", after);
+        }
+    }
+
+    [Fact]
+    public void BackInTheMenuOrAfterARestartTheHistoryIsShownAndTheStoryGoesOn()
+    {
+        using (Play play = new Play())
+        {
+            ToTransmission(play);
+            play.Run("wait 14", "click Stay at the lander.", "wait 4");
+
+            string menu = play.Run("click ButtonBack", "wait 2", "screen");
+            Assert.Contains("button: ButtonIncomingTransmission:", menu);
+            Assert.DoesNotContain("NpcText", menu);
+
+            string back = play.Run("click ButtonIncomingTransmission", "wait 2", "screen");
+            Assert.Contains("text: ChoiceText: Stay at the lander.", back);
+            Assert.Contains("text: NpcText: Staying put.", back);
+
+            play.Session.End();
+            NewProcess();
+            play.Session = new Session(play.Data, play.Output);
+            ToTransmission(play);
+            string resumed = play.Run("wait 8", "screen");
+            Assert.Contains("text: NpcText: Follow the tracks or stay at the lander?", resumed);
+            Assert.Contains("text: ChoiceText: Stay at the lander.", resumed);
+            Assert.Contains("text: NpcText: Staying put.", resumed);
+            Assert.Contains("text: NpcText: We never saw that cave.", resumed);
+            Assert.Contains("text: NoticeText: Savvy is fixing the antenna", resumed);
+            Assert.DoesNotContain("button: ChoiceSquaredText1(Clone): Stay at the lander.", resumed);
+            Assert.DoesNotContain("The cave goes deep.", resumed);
+        }
+    }
+}
