@@ -120,6 +120,7 @@ public static partial class Scenes
         tvm.choiceSidePrefab.AddComponent<CanvasGroup>();
         tvm.choiceSidePrefab.AddComponent<LayoutElement>();
         tvm.choiceSidePrefab.AddComponent<ChoiceSideManager>();
+        BuildSamples(tvm);
 
         Fill(tvm);
         return tvm;
