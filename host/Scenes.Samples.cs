@@ -19,7 +19,7 @@ public static partial class Scenes
         tvm.alarmNotification = SampleAlarmNotification(root);
         tvm.debriefingNotification = DebriefingNotification(root);
         // The ending's rewind button is labelled from the strings table.
-        tvm.commGameOverPrefab.GetComponent<CommGameOverManager>().rewindButton.GetComponentInChildren<TextMeshProUGUI>()
+        tvm.commGameOverPrefab.GetComponent<CommGameOverManager>().rewindButton.GetComponentInChildren<TextMeshProUGUI>(true)
             .gameObject.AddComponent<LocalizationManager>().stringIndex = 44;
         tvm.rewindNotification = New("RewindNotification", root, false);
         StringLabel("Text", tvm.rewindNotification.transform, 31);

@@ -1,0 +1,173 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class SamplesTests
+{
+    // The menu, with the save as the story leaves it on reaching nodeId along the tracks: the
+    // rewind points, the flag and the samples met before it; then the transmission.
+    private static void ToTransmissionAt(Play play, string nodeId, string[] rewindPoints, params int[] samples)
+    {
+        SceneManager.LoadScene("SceneLoadingSatlink");
+        play.Run("wait 8");
+        Save.Active.nodeId = nodeId;
+        Save.Active.AddFlags(new List<string> { "cave" });
+        foreach (string point in rewindPoints)
+        {
+            Save.Active.AddRewindPoint(point);
+        }
+        foreach (int sample in samples)
+        {
+            Save.Active.AddReceivedSample(sample);
+        }
+        play.Run("click ButtonIncomingTransmission");
+    }
+
+    private static readonly string[] BothPoints = { "rewindstart", "rewind1" };
+
+    // At the last choice: the game over, then the rewind popup through the ending's rewind choice.
+    private static string RewindPopupAtGameOver(Play play)
+    {
+        ToTransmissionAt(play, "choice2", BothPoints, 1);
+        play.Run("wait 8", "click Go deeper.", "wait 4");
+        return play.Run("click ChoiceTrapezoidRewind1(Clone)", "wait 1", "screen");
+    }
+
+    private static string Row(int row)
+    {
+        return Strings.Instance.GetString(row);
+    }
+
+    [Fact]
+    public void ASampleIsDecodedViewedReconstructedAndArchived()
+    {
+        using (Play play = new Play())
+        {
+            ToTransmissionAt(play, "sample1", new[] { "rewindstart" });
+            string alarm = play.Run("wait 6", "screen");
+            Assert.Contains("text: SystemText: " + Row(174), alarm);
+            Assert.Contains("button: ButtonProceed: " + Row(40), alarm);
+            Assert.DoesNotContain("ButtonArchive", alarm);
+            Assert.Equal(new List<int> { 1 }, Save.Active.GetReceivedSamplesList());
+
+            string view = play.Run("click ButtonProceed", "wait 1", "screen");
+            Assert.Contains("text: InfoText: /data/samples/img_01.pix", view);
+            Assert.Contains("text: Progress: ", view);
+            Assert.Equal("sampleimage01@SD", Play.Find<Image>("SampleImageSD").sprite.name);
+            Assert.Contains("text: ReconstructComplete:", play.Run("wait 13.5", "screen"));
+
+            string back = play.Run("wait 1", "key mouse", "wait 2", "screen");
+            Assert.Contains("button: ButtonArchive:", back);
+            Assert.Contains("text: Message: " + Row(35), back);
+            Assert.DoesNotContain(Row(35), play.Run("click ButtonOk", "wait 1", "screen"));
+            Assert.True(Save.Active.IsTutBitSet(0));
+        }
+    }
+
+    [Fact]
+    public void TheArchiveShowsTheSamplesNewestFirstAndGoesBack()
+    {
+        using (Play play = new Play())
+        {
+            ToTransmissionAt(play, "choice2", BothPoints, 1, 2);
+            string newest = play.Run("wait 3", "click ButtonArchive", "wait 4.5", "screen");
+            Assert.Contains("text: Counter: 2/2", newest);
+            Assert.Contains("text: InfoText: /data/samples/img_02.pix", newest);
+            Assert.DoesNotContain("NpcText", newest);
+
+            string older = play.Run("click ButtonNext", "wait 2", "screen");
+            Assert.Contains("text: Counter: 1/2", older);
+            Assert.Contains("text: InfoText: /data/samples/img_01.pix", older);
+            Assert.Contains("text: Counter: 2/2", play.Run("click ButtonPrevious", "wait 2", "screen"));
+
+            string back = play.Run("click ButtonArchiveBack", "wait 2", "screen");
+            Assert.Contains("text: NpcText: Last chance. Climb out or go deeper?", back);
+            Assert.Contains("button: ButtonArchive:", back);
+        }
+    }
+
+    [Fact]
+    public void TheGameOverLeadsToItsDebriefingAndBackToTheRewindButton()
+    {
+        using (Play play = new Play())
+        {
+            ToTransmissionAt(play, "choice2", BothPoints, 1);
+            string over = play.Run("wait 8", "click Go deeper.", "wait 4", "screen");
+            Assert.Contains("text: Text: [SIGNAL LOST.]", over);
+            Assert.Contains("text: Text: " + Row(42), over);
+            Assert.DoesNotContain("RewindButton", over);
+            Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "alldead_ending");
+
+            string debriefing = play.Run("wait 12", "click ButtonProceed", "wait 5", "screen");
+            Assert.Contains("text: Text: " + Strings.Instance.GetString("sdebriefing2"), debriefing);
+            Assert.Contains("button: ButtonErase: " + Row(47), debriefing);
+
+            string back = play.Run("click ButtonErase", "wait 6", "screen");
+            Assert.Contains("button: RewindButton: " + Row(44), back);
+            Assert.Contains("text: Message: " + Row(38), back);
+            play.Run("click ButtonOk", "wait 1");
+            Assert.True(Save.Active.IsTutBitSet(2));
+        }
+    }
+
+    [Fact]
+    public void RewindingToTheDescentResumesThereWithWhatCameBeforeIt()
+    {
+        using (Play play = new Play())
+        {
+            Assert.Contains("text: Description:  2/2 The descent", RewindPopupAtGameOver(play));
+            Assert.Equal("rewindthumb1@SD", Play.Find<Image>("Thumbnail").sprite.name);
+            Assert.Contains("text: Description:  1/2 Landing", play.Run("click ButtonPrevious", "screen"));
+            Assert.Equal("rewindthumb0@SD", Play.Find<Image>("Thumbnail").sprite.name);
+
+            Assert.Contains("scene: SceneLoadingSatlink", play.Run("click ButtonNext", "click ButtonGo", "wait 12"));
+            Assert.Equal("rewind1", Save.Active.nodeId);
+            Assert.True(Save.Active.IfCondition(new List<string> { "cave" }));
+            Assert.Equal(new List<int> { 1 }, Save.Active.GetReceivedSamplesList());
+
+            string resumed = play.Run("wait 10", "click ButtonIncomingTransmission", "wait 4", "screen");
+            Assert.Contains("text: NpcText: Last chance. Climb out or go deeper?", resumed);
+            Assert.Contains("button: ChoiceTrapezoidText1(Clone): Climb out.", resumed);
+            Assert.DoesNotContain("SIGNAL LOST", resumed);
+        }
+    }
+
+    [Fact]
+    public void RewindingToTheFirstPointRestartsWithNothingGathered()
+    {
+        using (Play play = new Play())
+        {
+            RewindPopupAtGameOver(play);
+            Assert.Contains("scene: SceneLoading\n", play.Run("click ButtonPrevious", "click ButtonGo", "wait 12"));
+            Assert.Equal("", Save.Active.nodeId);
+            Assert.False(Save.Active.IfCondition(new List<string> { "cave" }));
+            Assert.Equal(0, Save.Active.GetReceivedSampleCount());
+            Assert.False(Save.Active.RewindPointDiscovered("rewindstart"));
+        }
+    }
+
+    [Fact]
+    public void AfterARewindDialogueAlreadySeenIsSkippedByAClick()
+    {
+        using (Play play = new Play())
+        {
+            RewindPopupAtGameOver(play);
+            play.Run("click ButtonGo", "wait 22", "click ButtonIncomingTransmission", "wait 0.6");
+            Slider prelude = Play.Find<Slider>("PreludeSlider");
+            for (int i = 0; i < 40 && prelude.value == 0.0f; i++)
+            {
+                play.Run("wait 0.05");
+            }
+            // A skip needs 0.15 s of the typing run; the prelude lasts 0.5 s at least.
+            Assert.DoesNotContain("NpcText", play.Run("wait 0.2", "screen"));
+            Assert.Contains("text: NpcText: Last chance. Climb out or go deeper?", play.Run("key mouse", "wait 0.1", "screen"));
+
+            Assert.Contains("text: Message: " + Row(36), play.Run("wait 1", "screen"));
+            play.Run("click ButtonOk", "wait 1");
+            Assert.True(Save.Active.IsTutBitSet(3));
+        }
+    }
+}
