@@ -2,9 +2,14 @@ using System.Reflection;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class TransmissionTests
+public class TransmissionTests : System.IDisposable
 {
     public TransmissionTests()
+    {
+        NewProcess();
+    }
+
+    public void Dispose()
     {
         NewProcess();
     }
