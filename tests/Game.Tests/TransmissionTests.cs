@@ -1,28 +1,8 @@
-using System.Reflection;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class TransmissionTests : System.IDisposable
+public class TransmissionTests
 {
-    public TransmissionTests()
-    {
-        NewProcess();
-    }
-
-    public void Dispose()
-    {
-        NewProcess();
-    }
-
-    // Each start of the game is a new process: the last session's listeners, quitting flag and
-    // save in memory do not outlive it, and the save is read afresh from the persistent folder.
-    private static void NewProcess()
-    {
-        typeof(EventManager).GetField("eventManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        typeof(SaveManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        AppManager.isQuitting = false;
-    }
-
     private static string ToTransmission(Play play)
     {
         SceneManager.LoadScene("SceneLoadingSatlink");
@@ -69,9 +49,7 @@ public class TransmissionTests : System.IDisposable
             Assert.Contains("text: ChoiceText: Stay at the lander.", back);
             Assert.Contains("text: NpcText: Staying put.", back);
 
-            play.Session.End();
-            NewProcess();
-            play.Session = new Session(play.Data, play.Output);
+            play.Restart();
             ToTransmission(play);
             string resumed = play.Run("wait 8", "screen");
             Assert.Contains("text: NpcText: Follow the tracks or stay at the lander?", resumed);
