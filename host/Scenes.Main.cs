@@ -133,8 +133,9 @@ public static partial class Scenes
         common.popupProfileReset = Popup("PopupProfileReset", commonView.transform, "Reset profile?",
             MakeButton("ButtonYes", null, "Yes", common.OnPopupProfileResetYes),
             MakeButton("ButtonNo", null, "No", common.OnPopupProfileResetNo));
-        // The other popups (rewind, remove ads, unlock, settings, connection, extras, saves, the
-        // invisible block) stay blank inactive objects for now.
+        BuildCommonPopups(common);
+        // The other popups (rewind, remove ads, unlock, connection, the invisible block) stay
+        // blank inactive objects for now.
         Fill(common);
 
         // The other views, inactive: each is shown by a fade from the main view.
@@ -207,6 +208,7 @@ public static partial class Scenes
         transmission.footerExtrasButton = footerExtras;
         transmission.footerProfilesButton = footerSaves;
         transmission.footerSettingsButton = footerSettings;
+        BuildTutorialPopups(transmission);
         Fill(transmission);
         footerArchive.onClick.AddListener(transmission.OnArchiveOpenIntentWithBlock);
         footerContinue.onClick.AddListener(transmission.OnContinueClick);
@@ -218,6 +220,7 @@ public static partial class Scenes
         // Swaps the art for its HD or SD version; the satlink loader goes once it has run.
         scene.gameObject.AddComponent<HDTrigger>();
 
+        BuildMainNavigation(main, common);
         main.gameObject.SetActive(true);
         commonView.SetActive(true);
         scene.gameObject.SetActive(true);

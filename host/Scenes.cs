@@ -154,5 +154,6 @@ public static partial class Scenes
         intro.gameSplashCanvasGroup.alpha = 0.0f;
 
         BuildStartStore();
+        BuildStartSettings();
     }
 }

@@ -246,7 +246,8 @@ public class PopupSettingsManager : MonoBehaviour
 	{
 		Language.Instance.NextLanguage ();
 		UpdateLanguageName ();
-		EventManager.Instance.BroadcastEvent( EventName.OnWindowModeUpdateRequired.ToString() );
+		EventManager.Instance.BroadcastEvent( EventName.OnLanguageChange.ToString() );
+		EventManager.Instance.BroadcastEvent( "OnLanguageChangeFromSettings" );
 	}
 
 
