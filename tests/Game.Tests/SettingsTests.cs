@@ -1,0 +1,151 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class SettingsTests
+{
+    private static CommonViewManager EnterMain(Play play)
+    {
+        SceneManager.LoadScene("SceneLoadingSatlink");
+        play.Run("wait 10");
+        Assert.Equal("SceneMain", Player.SceneName);
+        return Play.Find<CommonViewManager>("CommonView");
+    }
+
+    private static float MixerVol(string group)
+    {
+        float value;
+        Assert.True(AudioManager.Instance.musicMixerParent.audioMixer.GetFloat(group + "Vol", out value));
+        return value;
+    }
+
+    [Fact]
+    public void SettingsSwitchLanguageSpeedCensoringWindowAndVolumesAndOutliveARestart()
+    {
+        using (Play play = new Play())
+        {
+            EnterMain(play);
+            int censoring = SaveManager.Instance.censoring;
+            string before = play.Run("click ButtonSettings", "screen");
+            Assert.Contains("button: ButtonSettings: SETTINGS", before);
+            Assert.Contains("text: LanguageLabel: LANGUAGE", before);
+
+            string after = play.Run("click ButtonLanguage", "click ButtonSpeed", "click ButtonCensoring", "click ButtonWindowMode", "screen");
+            Assert.Contains("button: ButtonSettings: " + Strings.Instance.GetString(4), after);
+            Assert.Contains("button: ButtonLanguage: " + Strings.Instance.GetString("language1"), after);
+            Assert.Contains("button: ButtonSpeed: " + Strings.Instance.GetString("speed1"), after);
+            Assert.Contains("button: ButtonWindowMode: " + Strings.Instance.GetString("windowmodewin"), after);
+            Assert.Contains("button: ButtonIncomingTransmission: " + Strings.Instance.GetString(43), after);
+            Assert.Equal(LanguageType.Russian, Language.Instance.GetLanguageType());
+            Assert.False(Screen.fullScreen);
+            Assert.Equal(1280, Screen.width);
+
+            Play.Find<Slider>("SliderMusic").value = 0.5f;
+            Play.Find<Slider>("SliderSfx").value = 0.2f;
+            play.Run("wait 0.1", "click ButtonClose");
+            float music = MixerVol("Music");
+            Assert.Equal(Mathf.Lerp(BalanceHardcoded.BALANCE_MIN_VOL_VALUE, BalanceHardcoded.BALANCE_MAX_VOL_VALUE, Mathf.Pow(0.5f, 0.3f)), music);
+
+            play.Restart();
+            play.Run("wait 2");
+            Assert.Equal(LanguageType.Russian, Language.Instance.GetLanguageType());
+            Assert.Equal(1, SaveManager.textSpeedIndex);
+            Assert.Equal(1 - censoring, SaveManager.Instance.censoring);
+            Assert.False(PopupSettingsManager.isFullscreen);
+            Assert.False(Screen.fullScreen);
+            Assert.Equal(0.5f, Save.Persistent.GetMusicVol());
+            Assert.Equal(0.2f, Save.Persistent.GetSfxVol());
+            Assert.Equal(music, MixerVol("Music"));
+        }
+    }
+
+    [Fact]
+    public void SwitchingToANewSlotAsksThenReloadsIntoItsBriefingAndStays()
+    {
+        using (Play play = new Play())
+        {
+            EnterMain(play);
+            Assert.Contains("text: Message: " + Strings.Instance.GetString(24), play.Run("click ButtonSaves", "click Slot2", "screen"));
+            Assert.Contains("button: Slot2:", play.Run("click ButtonNo", "screen"));
+            Assert.Equal(0, Save.Persistent.GetActiveSaveIndex());
+
+            string printed = play.Run("click Slot2", "click ButtonYes", "wait 8");
+            Assert.Contains("scene: SceneLoading\n", printed.Replace("\r", ""));
+            Assert.Contains("scene: SceneBriefing", printed);
+            Assert.Equal(1, Save.Persistent.GetActiveSaveIndex());
+
+            play.Restart();
+            Assert.Equal(1, Save.Persistent.GetActiveSaveIndex());
+        }
+    }
+
+    [Fact]
+    public void ResettingTheSlotClearsItsProgressAndReloadsIntoTheBriefing()
+    {
+        using (Play play = new Play())
+        {
+            EnterMain(play);
+            Save.Active.briefingCompleted = 1;
+            Save.Active.nodeId = "somewhere";
+            Assert.Contains("text: Message: " + Strings.Instance.GetString(25), play.Run("click ButtonSaves", "click ButtonReset1", "screen"));
+            Assert.Contains("scene: SceneBriefing", play.Run("click ButtonYes", "wait 8"));
+
+            play.Restart();
+            Assert.False(Save.Active.BriefingCompleted());
+            Assert.Equal("", Save.Active.nodeId);
+        }
+    }
+
+    [Fact]
+    public void ATutorialClosesWithItsButtonAndItsBitStaysWithTheSlot()
+    {
+        using (Play play = new Play())
+        {
+            CommonViewManager common = EnterMain(play);
+            // Shown as the transmission view shows it, over the live common view.
+            GameObject tutorial = Play.Find<MainViewManager>("MainViewManager").transmissionView.GetComponent<TransmissionViewManager>().popupTutorialArchive;
+            tutorial.transform.SetParent(common.transform, false);
+            TransmissionSemaphore.TurnRed();
+            tutorial.SetActive(true);
+            Save.Active.SetTutBit(0);
+
+            Assert.Contains("text: Message: " + Strings.Instance.GetString(35), play.Run("screen"));
+            play.Run("click ButtonOk");
+            Assert.False(tutorial.activeSelf);
+            Assert.True(TransmissionSemaphore.GreenLight());
+
+            play.Restart();
+            Assert.True(Save.Active.IsTutBitSet(0));
+            Save.Persistent.SelectSave(1);
+            Assert.False(Save.Active.IsTutBitSet(0));
+        }
+    }
+
+    [Fact]
+    public void EscapeClosesAnOpenPopupAndOnTheMenuAsksToExit()
+    {
+        using (Play play = new Play())
+        {
+            CommonViewManager common = EnterMain(play);
+            Assert.Contains("text: Message: " + Strings.Instance.GetString(7), play.Run("key Escape", "screen"));
+            play.Run("click ButtonNo", "click ButtonSettings", "key Escape");
+            Assert.False(common.popupSettings.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void TheMenuPointsTheFooterUpToTheIncomingButtonAndHidesExtrasInThisChannel()
+    {
+        using (Play play = new Play())
+        {
+            CommonViewManager common = EnterMain(play);
+            Navigation nav = Play.Find<Button>("ButtonSettings").navigation;
+            Assert.Equal(Navigation.Mode.Explicit, nav.mode);
+            Assert.Same(Play.Find<Button>("ButtonIncomingTransmission"), nav.selectOnUp);
+            Assert.Same(Play.Find<Button>("ButtonBack"), nav.selectOnLeft.navigation.selectOnLeft.navigation.selectOnLeft);
+            Assert.False(common.footerExtrasButton.activeSelf);
+            Assert.DoesNotContain("ButtonExtras", play.Run("screen"));
+        }
+    }
+}
