@@ -104,7 +104,7 @@ public class SettingsTests
         {
             CommonViewManager common = EnterMain(play);
             // Shown as the transmission view shows it, over the live common view.
-            GameObject tutorial = Play.Find<MainViewManager>("MainViewManager").transmissionView.GetComponent<TransmissionViewManager>().popupTutorialArchive;
+            GameObject tutorial = Play.Find<MainViewManager>("MainViewManager").transmissionView.GetComponentInChildren<TransmissionViewManager>(true).popupTutorialArchive;
             tutorial.transform.SetParent(common.transform, false);
             TransmissionSemaphore.TurnRed();
             tutorial.SetActive(true);
