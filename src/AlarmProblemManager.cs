@@ -27,7 +27,7 @@ public class AlarmProblemManager : MonoBehaviour
 	{
 		originalText = _text;
 		// Looks up the text child here, replacing any assigned reference.
-		alarmText = gameObject.GetComponentInChildren<TextMeshProUGUI>();
+		alarmText = gameObject.GetComponentInChildren<TextMeshProUGUI>(true);
 		alarmText.SetText(_text);
 	}
 	
