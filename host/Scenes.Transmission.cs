@@ -121,6 +121,7 @@ public static partial class Scenes
         tvm.choiceSidePrefab.AddComponent<LayoutElement>();
         tvm.choiceSidePrefab.AddComponent<ChoiceSideManager>();
 
+        BuildEvents(tvm);
         Fill(tvm);
         return tvm;
     }
