@@ -122,6 +122,7 @@ public static partial class Scenes
         tvm.choiceSidePrefab.AddComponent<ChoiceSideManager>();
         BuildSamples(tvm);
 
+        BuildEvents(tvm);
         Fill(tvm);
         return tvm;
     }
