@@ -53,16 +53,6 @@ public static partial class Scenes
         return button;
     }
 
-    // Drops the blank object that a generic Fill made for a field that is built here.
-    private static GameObject Replace(GameObject blank, GameObject made)
-    {
-        if (blank != null)
-        {
-            Object.Destroy(blank);
-        }
-        return made;
-    }
-
     // The view's root (inactive, hidden by its manager through the manager's parent), its fader
     // and its effects camera, which come before the manager so that they are awake when it is.
     private static GameObject ViewRoot(string name, out FaderManager fader, out ImageEffectsSelector effects)
