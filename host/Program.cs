@@ -1,4 +1,4 @@
-// Starts the game: dotnet run --project host -- [--data DIR] [--fast]
+// Starts the game: dotnet run --project host -- [--data DIR] [--fast] [--controller]
 // Reads the player's commands, one a line, from standard input until it ends or the game quits.
 using System;
 using System.Collections.Concurrent;
@@ -12,6 +12,7 @@ public static class Program
     {
         string data = "data";
         bool fast = false;
+        bool controller = false;
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--data" && i + 1 < args.Length)
@@ -22,14 +23,18 @@ public static class Program
             {
                 fast = true;
             }
+            else if (args[i] == "--controller")
+            {
+                controller = true;
+            }
             else
             {
-                Console.Error.WriteLine("usage: host [--data DIR] [--fast]");
+                Console.Error.WriteLine("usage: host [--data DIR] [--fast] [--controller]");
                 return 2;
             }
         }
 
-        Session session = new Session(data, Console.Out);
+        Session session = new Session(data, Console.Out, controller);
         if (fast)
         {
             string line;

@@ -17,9 +17,10 @@ public sealed class Session
 
     public bool Ended { get; private set; }
 
-    public Session(string dataDir, TextWriter output)
+    public Session(string dataDir, TextWriter output, bool controller = false)
     {
         this.output = output;
+        Input.controllers = controller ? new[] { "Controller" } : new string[0];
         string root = FindRoot();
         Player.Reset();
         Application.persistentDataPath = Path.GetFullPath(dataDir);

@@ -155,8 +155,32 @@ namespace UnityEngine.EventSystems
     {
     }
 
-    /// <summary>The input module of a scene; here it only sits on its object.</summary>
+    /// <summary>
+    /// The input module of a scene: the Up, Down, Left and Right buttons move the selection along
+    /// the selected object's navigation, and Submit clicks the selected button.
+    /// </summary>
     public class StandaloneInputModule : PointerInputModule
     {
+        private void Update()
+        {
+            EventSystem system = EventSystem.current;
+            GameObject selected = system != null && system.sendNavigationEvents ? system.currentSelectedGameObject : null;
+            Selectable from = selected != null ? selected.GetComponent<Selectable>() : null;
+            if (from == null)
+            {
+                return;
+            }
+            Navigation n = from.navigation;
+            Selectable to = Input.GetButtonUp("Up") ? n.selectOnUp : Input.GetButtonUp("Down") ? n.selectOnDown
+                : Input.GetButtonUp("Left") ? n.selectOnLeft : Input.GetButtonUp("Right") ? n.selectOnRight : null;
+            if (to != null && to.gameObject.activeInHierarchy && to.interactable)
+            {
+                system.SetSelectedGameObject(to.gameObject);
+            }
+            else if (Input.GetButtonUp("Submit") && from is Button button && button.interactable)
+            {
+                button.onClick.Invoke();
+            }
+        }
     }
 }

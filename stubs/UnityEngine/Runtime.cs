@@ -162,10 +162,13 @@ namespace UnityEngine
             return mouseReleased && button == 0;
         }
 
+        /// <summary>The names of the connected controllers; the host connects one when asked to.</summary>
         public static string[] GetJoystickNames()
         {
-            return new string[0];
+            return controllers;
         }
+
+        public static string[] controllers = new string[0];
     }
 
     /// <summary>Keeps its values in PlayerPrefs.json under Application.persistentDataPath.</summary>

@@ -25,11 +25,14 @@ public sealed class Play : IDisposable
         .Where(f => !f.IsLiteral && !f.IsInitOnly)
         .ToDictionary(f => f, f => f.GetValue(null));
 
-    public Play(string data = null)
+    private readonly bool controller;
+
+    public Play(string data = null, bool controller = false)
     {
+        this.controller = controller;
         Data = data ?? Path.Combine(Path.GetTempPath(), "radio-test-" + Guid.NewGuid().ToString("N"));
         NewStart();
-        Session = new Session(Data, Output);
+        Session = new Session(Data, Output, controller);
     }
 
     // Empty collections come back new, as their initializers made them.
@@ -57,7 +60,7 @@ public sealed class Play : IDisposable
     {
         Session.End();
         NewStart();
-        Session = new Session(Data, Output);
+        Session = new Session(Data, Output, controller);
     }
 
     public static T Find<T>(string name) where T : Component

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -135,17 +136,16 @@ public class SettingsTests
     }
 
     [Fact]
-    public void TheMenuPointsTheFooterUpToTheIncomingButtonAndHidesExtrasInThisChannel()
+    public void WithAControllerTheSelectionFollowsTheMenusNavigationAndSubmitClicksIt()
     {
-        using (Play play = new Play())
+        using (Play play = new Play(null, true))
         {
             CommonViewManager common = EnterMain(play);
-            Navigation nav = Play.Find<Button>("ButtonSettings").navigation;
-            Assert.Equal(Navigation.Mode.Explicit, nav.mode);
-            Assert.Same(Play.Find<Button>("ButtonIncomingTransmission"), nav.selectOnUp);
-            Assert.Same(Play.Find<Button>("ButtonBack"), nav.selectOnLeft.navigation.selectOnLeft.navigation.selectOnLeft);
+            Assert.Equal("ButtonIncomingTransmission", EventSystem.current.currentSelectedGameObject.name);
+            play.Run("key Down");
+            Assert.Equal("ButtonBack", EventSystem.current.currentSelectedGameObject.name);
+            Assert.Contains("text: Message: " + Strings.Instance.GetString(7), play.Run("key Submit", "screen"));
             Assert.False(common.footerExtrasButton.activeSelf);
-            Assert.DoesNotContain("ButtonExtras", play.Run("screen"));
         }
     }
 }
