@@ -208,9 +208,9 @@ public static partial class Scenes
         transmission.footerExtrasButton = footerExtras;
         transmission.footerProfilesButton = footerSaves;
         transmission.footerSettingsButton = footerSettings;
-        BuildTutorialPopups(transmission);
         Fill(transmission);
         transmission = BuildTransmissionView(transmission);
+        BuildTutorialPopups(transmission);
         footerArchive.onClick.AddListener(transmission.OnArchiveOpenIntentWithBlock);
         footerContinue.onClick.AddListener(transmission.OnContinueClick);
         main.transmissionView = transmissionView;
