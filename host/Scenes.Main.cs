@@ -101,12 +101,16 @@ public static partial class Scenes
         ImageEffectsSelector commonViewCameraVFX = EffectsCamera("CommonViewCamera");
         ImageEffectsSelector mainViewCameraVFX = EffectsCamera("MainViewCamera");
 
-        // The common view: the footer, the shared popups and the fader, over every view.
+        // The common view: the footer and the shared popups, over every view.
         GameObject commonView = New("CommonView", null, false);
         Canvas commonViewCanvas = commonView.AddComponent<Canvas>();
         CommonViewManager common = commonView.AddComponent<CommonViewManager>();
         commonView.AddComponent<SystemBackButtonManager>().triggerEvent = "OnSystemBackButtonFooter";
-        FaderManager fader = Fader("Fader", commonView.transform);
+        // The shared fader sits on a canvas of its own, over every view, so that it fades while
+        // the views under it come and go.
+        GameObject faderCanvas = New("FaderCanvas");
+        faderCanvas.AddComponent<Canvas>();
+        FaderManager fader = Fader("Fader", faderCanvas.transform);
         common.fader = fader;
         common.imageEffectsCommonViewCameraVFX = commonViewCameraVFX;
         common.logSatName = Label("LogSatName", commonView.transform, "");
