@@ -149,10 +149,12 @@ public class SamplesTests
         }
     }
 
-    [Fact]
-    public void AfterARewindDialogueAlreadySeenIsSkippedByAClick()
+    [Theory]
+    [InlineData(false, "key mouse")]
+    [InlineData(true, "key Skip")]
+    public void AfterARewindDialogueAlreadySeenIsSkippedByAClickOrTheControllersSkip(bool controller, string skip)
     {
-        using (Play play = new Play())
+        using (Play play = new Play(null, controller))
         {
             RewindPopupAtGameOver(play);
             play.Run("click ButtonGo", "wait 22", "click ButtonIncomingTransmission", "wait 0.6");
@@ -163,7 +165,7 @@ public class SamplesTests
             }
             // A skip needs 0.15 s of the typing run; the prelude lasts 0.5 s at least.
             Assert.DoesNotContain("NpcText", play.Run("wait 0.2", "screen"));
-            Assert.Contains("text: NpcText: Last chance. Climb out or go deeper?", play.Run("key mouse", "wait 0.1", "screen"));
+            Assert.Contains("text: NpcText: Last chance. Climb out or go deeper?", play.Run(skip, "wait 0.1", "screen"));
 
             Assert.Contains("text: Message: " + Row(36), play.Run("wait 1", "screen"));
             play.Run("click ButtonOk", "wait 1");
