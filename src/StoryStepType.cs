@@ -11,7 +11,6 @@ public enum StoryStepType
     // Character and system messages
     CommPreludeShow,
     CommNpcShow,
-    CommShowCompleted,
     SystemCommDisappear,
     SystemCommDisappearDelay,
     SystemCommDisappearStepForward,
