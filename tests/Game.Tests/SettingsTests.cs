@@ -124,7 +124,7 @@ public class SettingsTests
     }
 
     [Fact]
-    public void EscapeClosesAnOpenPopupAndOnTheMenuAsksToExit()
+    public void EscapeClosesAnOpenPopupAsksToExitOnTheMenuAndLeavesTheTransmission()
     {
         using (Play play = new Play())
         {
@@ -132,6 +132,10 @@ public class SettingsTests
             Assert.Contains("text: Message: " + Strings.Instance.GetString(7), play.Run("key Escape", "screen"));
             play.Run("click ButtonNo", "click ButtonSettings", "key Escape");
             Assert.False(common.popupSettings.activeSelf);
+
+            play.Run("click ButtonIncomingTransmission", "wait 4");
+            Assert.DoesNotContain("ButtonIncomingTransmission", play.Run("screen"));
+            Assert.Contains("button: ButtonIncomingTransmission:", play.Run("key Escape", "wait 2", "screen"));
         }
     }
 
