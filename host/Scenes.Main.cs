@@ -226,6 +226,17 @@ public static partial class Scenes
         scene.gameObject.AddComponent<HDTrigger>();
 
         BuildMainNavigation(main, common);
+        // A popup over the transmission holds the story while it shows, and closes on the back
+        // key, after the footer's back key (which the open popup holds) has had its turn.
+        common.popupProfileSwitch.gameObject.AddComponent<TransmissionSemaphore>();
+        common.popupProfileReset.gameObject.AddComponent<TransmissionSemaphore>();
+        foreach (GameObject popup in new[] { common.rewindPopup, common.removeAdsPopup, common.popupUnlockCombo,
+            common.popupUnlockIap, common.popupSettings, common.popupExtras, common.popupSaves, transmission.popupTutorialArchive,
+            transmission.popupTutorialRewind, transmission.popupTutorialSkipDialogue, transmission.popupTutorialTimers })
+        {
+            popup.AddComponent<TransmissionSemaphore>();
+            popup.AddComponent<SystemBackButtonManager>().triggerEvent = "OnSystemBackButton";
+        }
         main.gameObject.SetActive(true);
         commonView.SetActive(true);
         scene.gameObject.SetActive(true);

@@ -197,14 +197,11 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The menu's labels from the strings table, the back key of the popups, and the controller's
+    /// The menu's labels from the strings table, and the controller's
     /// navigation: the footer in a row, the popups' first selections, the menu's overrides.
     /// </summary>
     private static void BuildMainNavigation(MainViewManager main, CommonViewManager common)
     {
-        // Each open popup closes on the back key; the footer's back key is the common view's.
-        UnityEngine.Object.FindObjectOfType<EventSystemManager>().gameObject.AddComponent<SystemBackButtonManager>().triggerEvent = "OnSystemBackButton";
-
         Transform footer = common.transform.Find("Footer");
         string[] names = { "ButtonBack", "ButtonArchive", "ButtonConnection", "ButtonSettings", "ButtonSaves", "ButtonExtras", "ButtonContinue" };
         int[] rows = { 6, 1, 2, 4, 5, 3, 40 };

@@ -128,7 +128,7 @@ public class SamplesTests
             Assert.True(Save.Active.IfCondition(new List<string> { "cave" }));
             Assert.Equal(new List<int> { 1 }, Save.Active.GetReceivedSamplesList());
 
-            string resumed = play.Run("wait 10", "click ButtonIncomingTransmission", "wait 4", "screen");
+            string resumed = play.Run("wait 10", "click ButtonIncomingTransmission", "wait 4", "click ButtonOk", "wait 4", "screen");
             Assert.Contains("text: NpcText: Last chance. Climb out or go deeper?", resumed);
             Assert.Contains("button: ChoiceTrapezoidText1(Clone): Climb out.", resumed);
             Assert.DoesNotContain("SIGNAL LOST", resumed);

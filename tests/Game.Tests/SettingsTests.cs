@@ -132,6 +132,7 @@ public class SettingsTests
             Assert.Contains("text: Message: " + Strings.Instance.GetString(7), play.Run("key Escape", "screen"));
             play.Run("click ButtonNo", "click ButtonSettings", "key Escape");
             Assert.False(common.popupSettings.activeSelf);
+            Assert.DoesNotContain("text: Message: " + Strings.Instance.GetString(7), play.Run("screen"));
 
             play.Run("click ButtonIncomingTransmission", "wait 4");
             Assert.DoesNotContain("ButtonIncomingTransmission", play.Run("screen"));
