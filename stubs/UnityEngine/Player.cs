@@ -179,15 +179,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends OnApplicationPause to every live behaviour, as when the app goes to the background.</summary>
-        public static void Pause(bool paused)
-        {
-            foreach (MonoBehaviour mb in ActiveBehaviours().ToList())
-            {
-                Call(mb, "OnApplicationPause", paused);
-            }
-        }
-
         /// <summary>Makes a template object that lives outside the scene, as a prefab asset does.</summary>
         public static GameObject MakePrefab(GameObject go)
         {

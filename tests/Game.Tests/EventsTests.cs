@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -12,8 +11,7 @@ public class EventsTests
     // game writes it when it reaches that node.
     private static string Enter(Play play, string nodeId = null)
     {
-        SceneManager.LoadScene("SceneLoadingSatlink");
-        play.Run("wait 8");
+        play.EnterMain();
         if (nodeId != null)
         {
             Save.Active.nodeId = nodeId;

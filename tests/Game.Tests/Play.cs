@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -61,6 +62,15 @@ public sealed class Play : IDisposable
         Session.End();
         NewStart();
         Session = new Session(Data, Output, controller);
+    }
+
+    /// <summary>Opens the main menu through the satlink loader, as the game does after the briefing.</summary>
+    public CommonViewManager EnterMain()
+    {
+        SceneManager.LoadScene("SceneLoadingSatlink");
+        Run("wait 10");
+        Assert.Equal("SceneMain", Player.SceneName);
+        return Find<CommonViewManager>("CommonView");
     }
 
     public static T Find<T>(string name) where T : Component

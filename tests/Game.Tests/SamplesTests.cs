@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -11,8 +10,7 @@ public class SamplesTests
     // rewind points, the flag and the samples met before it; then the transmission.
     private static void ToTransmissionAt(Play play, string nodeId, string[] rewindPoints, params int[] samples)
     {
-        SceneManager.LoadScene("SceneLoadingSatlink");
-        play.Run("wait 8");
+        play.EnterMain();
         Save.Active.nodeId = nodeId;
         Save.Active.AddFlags(new List<string> { "cave" });
         foreach (string point in rewindPoints)

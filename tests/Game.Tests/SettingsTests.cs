@@ -1,19 +1,10 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 public class SettingsTests
 {
-    private static CommonViewManager EnterMain(Play play)
-    {
-        SceneManager.LoadScene("SceneLoadingSatlink");
-        play.Run("wait 10");
-        Assert.Equal("SceneMain", Player.SceneName);
-        return Play.Find<CommonViewManager>("CommonView");
-    }
-
     private static float MixerVol(string group)
     {
         float value;
@@ -26,7 +17,7 @@ public class SettingsTests
     {
         using (Play play = new Play())
         {
-            EnterMain(play);
+            play.EnterMain();
             int censoring = SaveManager.Instance.censoring;
             string before = play.Run("click ButtonSettings", "screen");
             Assert.Contains("button: ButtonSettings: SETTINGS", before);
@@ -66,7 +57,7 @@ public class SettingsTests
     {
         using (Play play = new Play())
         {
-            EnterMain(play);
+            play.EnterMain();
             Assert.Contains("text: Message: " + Strings.Instance.GetString(24), play.Run("click ButtonSaves", "click Slot2", "screen"));
             Assert.Contains("button: Slot2:", play.Run("click ButtonNo", "screen"));
             Assert.Equal(0, Save.Persistent.GetActiveSaveIndex());
@@ -86,7 +77,7 @@ public class SettingsTests
     {
         using (Play play = new Play())
         {
-            EnterMain(play);
+            play.EnterMain();
             Save.Active.briefingCompleted = 1;
             Save.Active.nodeId = "somewhere";
             Assert.Contains("text: Message: " + Strings.Instance.GetString(25), play.Run("click ButtonSaves", "click ButtonReset1", "screen"));
@@ -103,7 +94,7 @@ public class SettingsTests
     {
         using (Play play = new Play())
         {
-            CommonViewManager common = EnterMain(play);
+            CommonViewManager common = play.EnterMain();
             // Shown as the transmission view shows it, over the live common view.
             GameObject tutorial = Play.Find<MainViewManager>("MainViewManager").transmissionView.GetComponentInChildren<TransmissionViewManager>(true).popupTutorialArchive;
             tutorial.transform.SetParent(common.transform, false);
@@ -128,7 +119,7 @@ public class SettingsTests
     {
         using (Play play = new Play())
         {
-            CommonViewManager common = EnterMain(play);
+            CommonViewManager common = play.EnterMain();
             Assert.Contains("text: Message: " + Strings.Instance.GetString(7), play.Run("key Escape", "screen"));
             play.Run("click ButtonNo", "click ButtonSettings", "key Escape");
             Assert.False(common.popupSettings.activeSelf);
@@ -145,7 +136,7 @@ public class SettingsTests
     {
         using (Play play = new Play(null, true))
         {
-            CommonViewManager common = EnterMain(play);
+            CommonViewManager common = play.EnterMain();
             Assert.Equal("ButtonIncomingTransmission", EventSystem.current.currentSelectedGameObject.name);
             play.Run("key Down");
             Assert.Equal("ButtonBack", EventSystem.current.currentSelectedGameObject.name);

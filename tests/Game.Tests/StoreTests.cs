@@ -1,23 +1,14 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class StoreTests
 {
-    private static CommonViewManager EnterMain(Play play)
-    {
-        SceneManager.LoadScene("SceneLoadingSatlink");
-        play.Run("wait 10");
-        Assert.Equal("SceneMain", Player.SceneName);
-        return Play.Find<CommonViewManager>("CommonView");
-    }
-
     [Fact]
     public void UnlockNowEndsInTheStoreNotAvailablePopupAndUnlocksNothing()
     {
         using (Play play = new Play())
         {
-            CommonViewManager common = EnterMain(play);
+            CommonViewManager common = play.EnterMain();
             common.popupUnlockIap.SetActive(true);
             play.Run("wait 1", "click ButtonUnlockNow", "wait 3");
 
@@ -38,7 +29,7 @@ public class StoreTests
     {
         using (Play play = new Play())
         {
-            CommonViewManager common = EnterMain(play);
+            CommonViewManager common = play.EnterMain();
             bool rewarded = false;
             EventManager.Instance.StartListening("OnFastForwardConfirm", () => rewarded = true);
             AdsViewManager.SetPlayerAdViewPreludeActionType(PlayerAdViewPreludeActionType.FastForward);

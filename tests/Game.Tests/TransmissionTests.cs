@@ -1,12 +1,11 @@
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class TransmissionTests
 {
     private static string ToTransmission(Play play)
     {
-        SceneManager.LoadScene("SceneLoadingSatlink");
-        return play.Run("wait 8", "click ButtonIncomingTransmission");
+        play.EnterMain();
+        return play.Run("click ButtonIncomingTransmission");
     }
 
     [Fact]
