@@ -25,19 +25,22 @@ public class EventsTests
     {
         Enter(play);
         play.Run("wait 14", "click Follow the tracks.");
-        while (!Save.Active.TimerSpawned())
+        for (int i = 0; i < 240 && !Save.Active.TimerSpawned(); i++)
         {
             play.Run("wait 0.25");
         }
+        Assert.True(Save.Active.TimerSpawned());
     }
 
     // The story's timer fires by the wall clock: lets real time reach its fire date.
     private static void WaitForTimer()
     {
-        while (Save.Active.TimerSpawned() && !Save.Active.TimerFired())
+        DateTime deadline = DateTime.Now.AddSeconds(30);
+        while (Save.Active.TimerSpawned() && !Save.Active.TimerFired() && DateTime.Now < deadline)
         {
             Thread.Sleep(20);
         }
+        Assert.False(Save.Active.TimerSpawned() && !Save.Active.TimerFired());
     }
 
     private static TransmissionViewManager Transmission()
