@@ -645,7 +645,7 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     bool serialized = engineType || f.IsPublic || f.IsDefined(typeof(SerializeField), false);
-                    if (serialized && !f.IsNotSerialized && !f.IsInitOnly && Serializable(f.FieldType, engineType))
+                    if (serialized && !f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly && Serializable(f.FieldType, engineType))
                     {
                         f.SetValue(to, CopyValue(f.GetValue(from), map));
                     }
@@ -667,7 +667,7 @@ namespace UnityEngine
             {
                 return Serializable(t.GetGenericArguments()[0], false);
             }
-            return t.IsSerializable || typeof(Events.UnityEventBase).IsAssignableFrom(t);
+            return t.IsDefined(typeof(SerializableAttribute), false) || typeof(Events.UnityEventBase).IsAssignableFrom(t);
         }
 
         private static object CopyValue(object value, Dictionary<object, object> map)
