@@ -53,14 +53,7 @@ namespace App42_SimpleJSON
 
         public float AsFloat
         {
-            get
-            {
-                float f;
-                if (float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out f)
-                    || float.TryParse(Value, NumberStyles.Float, CultureInfo.CurrentCulture, out f))
-                    return f;
-                return 0f;
-            }
+            get { return (float)AsDouble; }
         }
 
         public double AsDouble
