@@ -1,6 +1,7 @@
 // The parts of the scenes for settings, save slots, extras and tutorials: their popups, the
 // localised labels of the menu and the popups, the back key and the controller navigation.
 using System;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -78,6 +79,19 @@ public static partial class Scenes
             nav.selectOnUp = i > 0 ? column[i - 1] : null;
             nav.selectOnDown = i < column.Length - 1 ? column[i + 1] : null;
             column[i].navigation = nav;
+        }
+    }
+
+    /// <summary>When the event fires, each button of the row goes left and right to its neighbours, up to up.</summary>
+    private static void NavigateFooterOn(string eventTrigger, Selectable up, Selectable[] row)
+    {
+        for (int i = 0; i < row.Length; i++)
+        {
+            NavigationOverrideManager navigation = row[i].gameObject.AddComponent<NavigationOverrideManager>();
+            navigation.eventTrigger = eventTrigger;
+            navigation.selectOnUpOverride = up;
+            navigation.selectOnLeftOverride = i > 0 ? row[i - 1] : null;
+            navigation.selectOnRightOverride = i < row.Length - 1 ? row[i + 1] : null;
         }
     }
 
@@ -211,13 +225,19 @@ public static partial class Scenes
             row[i] = Localized(footer.Find(names[i]).GetComponent<Button>(), rows[i]);
             row[i].gameObject.AddComponent<ControllerHighlightManager>();
         }
-        for (int i = 0; i < row.Length; i++)
+        // Left and right walk the buttons that show: never Connection, Extras where the channel
+        // has them, Continue in the transmission while it is scrolled back, Archive there once a
+        // sample is received. The row with them all is set now, for the buttons that are hidden
+        // when their view's event sets the row without them.
+        Selectable extras = FeatureSet.ExtrasAvailable() ? row[5] : null;
+        Selectable[] full = new[] { row[0], row[1], row[3], row[4], extras, row[6] }.Where(s => s != null).ToArray();
+        for (int i = 0; i < full.Length; i++)
         {
-            Navigation nav = row[i].navigation;
+            Navigation nav = full[i].navigation;
             nav.mode = Navigation.Mode.Explicit;
-            nav.selectOnLeft = i > 0 ? row[i - 1] : null;
-            nav.selectOnRight = i < row.Length - 1 ? row[i + 1] : null;
-            row[i].navigation = nav;
+            nav.selectOnLeft = i > 0 ? full[i - 1] : null;
+            nav.selectOnRight = i < full.Length - 1 ? full[i + 1] : null;
+            full[i].navigation = nav;
         }
 
         // On the menu, up from the footer goes to the incoming-transmission button, and down
@@ -227,6 +247,9 @@ public static partial class Scenes
         down.mode = Navigation.Mode.Explicit;
         down.selectOnDown = row[0];
         incoming.navigation = down;
+        NavigateFooterOn("NavOverrideOnMainViewEnabled", incoming, full.Where(s => s != row[1] && s != row[6]).ToArray());
+        NavigateFooterOn("NavOverrideOnTransmissionViewEnabled", null, full.Where(s => s != row[1]).ToArray());
+        NavigateFooterOn("NavOverrideOnTransmissionViewEnabledAndArchiveEnabled", null, full);
         foreach (Selectable button in row)
         {
             NavigationOnUpOverrideManager up = button.gameObject.AddComponent<NavigationOnUpOverrideManager>();

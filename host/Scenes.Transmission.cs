@@ -54,6 +54,8 @@ public static partial class Scenes
         // The feed: bubbles are made under their side's panel and moved into the history once
         // placed; the scroll content's position shifts them all.
         tvm.scroll = Add<ScrollRect>("Scroll", canvas);
+        // The view's size, as the manager's transmission width and height give it.
+        ((RectTransform)tvm.scroll.transform).sizeDelta = new Vector2(982.0f, 698.0f);
         tvm.scrollContentRect = (RectTransform)New("ScrollContent", tvm.scroll.transform).transform;
         tvm.scroll.content = tvm.scrollContentRect;
         tvm.commParentTransformHistory = New("CommHistory", canvas).transform;

@@ -1,5 +1,5 @@
 // The host's part of the engine: it opens the first scene, runs the frames and carries out the
-// player's commands (wait, click, key, screen, quit).
+// player's commands (wait, click, key, drag, screen, quit).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -112,6 +112,9 @@ public sealed class Session
                 }
                 Frame();
                 break;
+            case "drag":
+                Drag(arg);
+                break;
             case "screen":
                 Screen();
                 break;
@@ -123,6 +126,30 @@ public sealed class Session
                 output.WriteLine("unknown command: " + parts[0]);
                 break;
         }
+    }
+
+    // "X V": the active slider or scroll view named X to V, from 0 to 1, then a frame.
+    private void Drag(string arg)
+    {
+        int space = arg.LastIndexOf(' ');
+        string name = space > 0 ? arg.Substring(0, space) : arg;
+        float v = space > 0 ? float.Parse(arg.Substring(space + 1), CultureInfo.InvariantCulture) : 0.0f;
+        Slider slider = UnityEngine.Object.FindObjectsOfType<Slider>().FirstOrDefault(s => s.name == name);
+        ScrollRect scroll = UnityEngine.Object.FindObjectsOfType<ScrollRect>().FirstOrDefault(s => s.name == name);
+        if (slider != null)
+        {
+            slider.value = slider.minValue + v * (slider.maxValue - slider.minValue);
+        }
+        else if (scroll != null)
+        {
+            scroll.verticalNormalizedPosition = v;
+        }
+        else
+        {
+            output.WriteLine("no slider or scroll view: " + name);
+            return;
+        }
+        Frame();
     }
 
     private static IEnumerable<Button> ClickableButtons()
@@ -158,10 +185,23 @@ public sealed class Session
         return false;
     }
 
+    // Held at alpha 0 by a CanvasGroup of its own or a parent's.
+    private static bool Transparent(GameObject go)
+    {
+        for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            if (t.gameObject.GetComponents<CanvasGroup>().Any(g => g.alpha <= 0.0f))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
     private void Screen()
     {
         output.WriteLine("scene: " + Player.SceneName);
-        foreach (GameObject go in Player.SceneObjects().Where(g => g.activeInHierarchy))
+        foreach (GameObject go in Player.SceneObjects().Where(g => g.activeInHierarchy && !Transparent(g)))
         {
             Button button = go.GetComponent<Button>();
             if (button != null)

@@ -157,7 +157,8 @@ namespace UnityEngine.EventSystems
 
     /// <summary>
     /// The input module of a scene: the Up, Down, Left and Right buttons move the selection along
-    /// the selected object's navigation, and Submit clicks the selected button.
+    /// the selected object's navigation, Left and Right move a selected slider that has nothing
+    /// on that side a tenth of its range, and Submit clicks the selected button.
     /// </summary>
     public class StandaloneInputModule : PointerInputModule
     {
@@ -171,11 +172,17 @@ namespace UnityEngine.EventSystems
                 return;
             }
             Navigation n = from.navigation;
+            bool left = Input.GetButtonUp("Left");
+            bool right = Input.GetButtonUp("Right");
             Selectable to = Input.GetButtonUp("Up") ? n.selectOnUp : Input.GetButtonUp("Down") ? n.selectOnDown
-                : Input.GetButtonUp("Left") ? n.selectOnLeft : Input.GetButtonUp("Right") ? n.selectOnRight : null;
+                : left ? n.selectOnLeft : right ? n.selectOnRight : null;
             if (to != null && to.gameObject.activeInHierarchy && to.interactable)
             {
                 system.SetSelectedGameObject(to.gameObject);
+            }
+            else if ((left || right) && to == null && from is Slider slider)
+            {
+                slider.value += (right ? 0.1f : -0.1f) * (slider.maxValue - slider.minValue);
             }
             else if (Input.GetButtonUp("Submit") && from is Button button && button.interactable)
             {

@@ -24,7 +24,7 @@ public class BriefingTests
     // them (3.15 s of hiding and fading before the load).
     private static string ReadAndErase(Play play)
     {
-        return play.Run(ToLoading, ToBriefing, ToMail, "click MailButton", "wait 2.5", ToPageEnd(0),
+        return play.Run("click MailButton", "wait 2.5", ToPageEnd(0),
             "click NextButton", ToPageEnd(1), "click NextButton", ToPageEnd(2), "click NextButton", ToPageEnd(3),
             "click EraseButton", "wait 3.5", "screen");
     }
@@ -34,8 +34,14 @@ public class BriefingTests
     {
         using (Play play = new Play())
         {
+            // The scan and erase captions wait unseen until the game fades them in.
+            string desk = play.Run(ToLoading, ToBriefing, ToMail, "screen").Replace("\r", "");
+            Assert.StartsWith("scene: SceneLoading\nscene: SceneBriefing\n", desk);
+            Assert.Contains("button: MailButton: ", desk);
+            Assert.DoesNotContain("ERASING", desk);
+            Assert.DoesNotContain("SCANNING", desk);
             string printed = ReadAndErase(play).Replace("\r", "");
-            Assert.Equal("scene: SceneLoading\nscene: SceneBriefing\nscene: SceneLoadingSatlink\nscene: SceneLoadingSatlink\n", printed);
+            Assert.Equal("scene: SceneLoadingSatlink\nscene: SceneLoadingSatlink\n", printed);
             play.Run("quit");
             JsonElement saves = JsonDocument.Parse(File.ReadAllText(Path.Combine(play.Data, "zarya1_saves.json"))).RootElement;
             JsonElement active = saves.GetProperty("saves")[int.Parse(saves.GetProperty("active").GetString())];
@@ -48,6 +54,7 @@ public class BriefingTests
     {
         using (Play play = new Play())
         {
+            play.Run(ToLoading, ToBriefing, ToMail);
             ReadAndErase(play);
             play.Restart();
             Assert.Equal("scene: SceneLoading\nscene: SceneLoadingSatlink\n", play.Run(ToLoading, "wait 1").Replace("\r", ""));

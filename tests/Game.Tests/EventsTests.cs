@@ -67,7 +67,8 @@ public class EventsTests
             Assert.InRange(Save.Active.GetTimerRemainingTime(), 0.01f, StoryTimersBalance.Instance.GetTimerFireTime(TimerType.XS));
 
             WaitForTimer();
-            string after = play.Run("wait 2", "screen");
+            // The alarm blinks, half a second on and half off.
+            string after = play.Run("wait 2", "screen", "wait 0.5", "screen");
             Assert.DoesNotContain("NoticeText", after);
             Assert.DoesNotContain("Take your time.", after);
             Assert.Contains("text: AlarmText: OXYGEN LEAK", after);

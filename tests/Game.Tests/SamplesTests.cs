@@ -95,11 +95,12 @@ public class SamplesTests
             ToTransmissionAt(play, "choice2", BothPoints, 1);
             string over = play.Run("wait 8", "click Go deeper.", "wait 4", "screen");
             Assert.Contains("text: Text: [SIGNAL LOST.]", over);
-            Assert.Contains("text: Text: " + Row(42), over);
             Assert.DoesNotContain("RewindButton", over);
             Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "alldead_ending");
 
-            string debriefing = play.Run("wait 12", "click ButtonProceed", "wait 5", "screen");
+            // The prompt blinks once the fade is done.
+            Assert.Contains("text: Text: " + Row(42), play.Run("wait 12", "screen", "wait 0.6", "screen"));
+            string debriefing = play.Run("click ButtonProceed", "wait 5", "screen");
             Assert.Contains("text: Text: " + Strings.Instance.GetString("sdebriefing2"), debriefing);
             Assert.Contains("button: ButtonErase: " + Row(47), debriefing);
 
@@ -163,7 +164,8 @@ public class SamplesTests
             }
             // A skip needs 0.15 s of the typing run; the prelude lasts 0.5 s at least.
             Assert.DoesNotContain("NpcText", play.Run("wait 0.2", "screen"));
-            Assert.Contains("text: NpcText: Last chance. Climb out or go deeper?", play.Run(skip, "wait 0.1", "screen"));
+            // The skipped line fades in after a sixth of a second.
+            Assert.Contains("text: NpcText: Last chance. Climb out or go deeper?", play.Run(skip, "wait 0.3", "screen"));
 
             Assert.Contains("text: Message: " + Row(36), play.Run("wait 1", "screen"));
             play.Run("click ButtonOk", "wait 1");

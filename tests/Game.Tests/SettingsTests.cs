@@ -28,14 +28,12 @@ public class SettingsTests
             Assert.Contains("button: ButtonLanguage: " + Strings.Instance.GetString("language1"), after);
             Assert.Contains("button: ButtonSpeed: " + Strings.Instance.GetString("speed1"), after);
             Assert.Contains("button: ButtonWindowMode: " + Strings.Instance.GetString("windowmodewin"), after);
-            Assert.Contains("button: ButtonIncomingTransmission: " + Strings.Instance.GetString(43), after);
             Assert.Equal(LanguageType.Russian, Language.Instance.GetLanguageType());
             Assert.False(Screen.fullScreen);
             Assert.Equal(1280, Screen.width);
 
-            Play.Find<Slider>("SliderMusic").value = 0.5f;
-            Play.Find<Slider>("SliderSfx").value = 0.2f;
-            play.Run("wait 0.1", "click ButtonClose");
+            string closed = play.Run("drag SliderMusic 0.5", "drag SliderSfx 0.2", "click ButtonClose", "screen");
+            Assert.Contains("button: ButtonIncomingTransmission: " + Strings.Instance.GetString(43), closed);
             float music = MixerVol("Music");
             Assert.Equal(Mathf.Lerp(BalanceHardcoded.BALANCE_MIN_VOL_VALUE, BalanceHardcoded.BALANCE_MAX_VOL_VALUE, Mathf.Pow(0.5f, 0.3f)), music);
 
@@ -131,17 +129,41 @@ public class SettingsTests
         }
     }
 
+    private static string Selected(Play play, string key)
+    {
+        play.Run("key " + key);
+        return EventSystem.current.currentSelectedGameObject.name;
+    }
+
     [Fact]
-    public void WithAControllerTheSelectionFollowsTheMenusNavigationAndSubmitClicksIt()
+    public void WithAControllerTheSelectionWalksTheMenusAndTheTransmissionsFooterAndSubmitClicksIt()
     {
         using (Play play = new Play(null, true))
         {
             CommonViewManager common = play.EnterMain();
             Assert.Equal("ButtonIncomingTransmission", EventSystem.current.currentSelectedGameObject.name);
-            play.Run("key Down");
-            Assert.Equal("ButtonBack", EventSystem.current.currentSelectedGameObject.name);
+            Assert.Equal("ButtonBack", Selected(play, "Down"));
+            Assert.Equal("ButtonSettings", Selected(play, "Right"));
+            Assert.Equal("ButtonSaves", Selected(play, "Right"));
+            Assert.Equal("ButtonSaves", Selected(play, "Right"));
+            Assert.Equal("ButtonSettings", Selected(play, "Left"));
+            Assert.Equal("ButtonBack", Selected(play, "Left"));
             Assert.Contains("text: Message: " + Strings.Instance.GetString(7), play.Run("key Submit", "screen"));
             Assert.False(common.footerExtrasButton.activeSelf);
+
+            // In the transmission the footer skips the archive until a sample is received.
+            play.Run("click ButtonNo", "click ButtonIncomingTransmission", "wait 2");
+            EventSystem.current.SetSelectedGameObject(Play.Find<Button>("ButtonBack").gameObject);
+            Assert.Equal("ButtonSettings", Selected(play, "Right"));
+            Assert.Equal("ButtonBack", Selected(play, "Left"));
+
+            play.Run("click ButtonBack", "wait 2");
+            Save.Active.AddReceivedSample(1);
+            play.Run("click ButtonIncomingTransmission", "wait 2");
+            EventSystem.current.SetSelectedGameObject(Play.Find<Button>("ButtonBack").gameObject);
+            Assert.Equal("ButtonArchive", Selected(play, "Right"));
+            Assert.Equal("ButtonSettings", Selected(play, "Right"));
+            Assert.Equal("ButtonArchive", Selected(play, "Left"));
         }
     }
 }

@@ -33,6 +33,23 @@ public class TransmissionTests
     }
 
     [Fact]
+    public void ScrolledBackTheFirstLinesShowAgainAndTheStoryHoldsUntilContinue()
+    {
+        using (Play play = new Play())
+        {
+            ToTransmission(play);
+            string back = play.Run("wait 14", "drag Scroll 1", "screen");
+            Assert.Contains("text: NpcText: Base, this is Sarge. We have landed.", back);
+            Assert.Contains("button: ButtonContinue:", back);
+            Assert.DoesNotContain("Base, this is Sarge.", play.Run("click ButtonContinue", "wait 2", "screen"));
+
+            string held = play.Run("click Follow the tracks.", "drag Scroll 1", "wait 10", "screen");
+            Assert.DoesNotContain("We found a cave.", held);
+            Assert.Contains("text: NpcText: Following them. We found a cave.", play.Run("click ButtonContinue", "wait 10", "screen"));
+        }
+    }
+
+    [Fact]
     public void BackInTheMenuOrAfterARestartTheHistoryIsShownAndTheStoryGoesOn()
     {
         using (Play play = new Play())
