@@ -255,6 +255,7 @@ public class SampleImageViewManager : MonoBehaviour
     
     StopCoroutineReconstructionCompleteAnimation();
     coroutineReconstructionCompleteAnimation            = StartCoroutine(ReconstructionCompleteAnimation());
+    coroutineTapToContinueAnimation                     = StartCoroutine(TapToContinueAnimation());
     
     exitAllowTimer.Reset(1.0f);
   }

@@ -65,6 +65,20 @@ public class SamplesTests
         }
     }
 
+    // The view opens 0.6 s after Proceed and completes the reconstruction 13.3 to 13.7 s later; the
+    // prompt waits 2.25 s, shows for a second (its text set as it goes), hides for half a second
+    // and shows with its text: from 18.05 to 18.65 s after Proceed, however long that took.
+    [Fact]
+    public void AfterTheReconstructionThePromptAsksToTapToContinue()
+    {
+        using (Play play = new Play())
+        {
+            ToTransmissionAt(play, "sample1", new[] { "rewindstart" });
+            play.Run("wait 6", "click ButtonProceed");
+            Assert.Contains("text: Text: " + Strings.Instance.GetString("taptocontinue"), play.Run("wait 18.35", "screen"));
+        }
+    }
+
     [Fact]
     public void TheArchiveShowsTheSamplesNewestFirstAndGoesBack()
     {
