@@ -100,8 +100,8 @@ public class AnimatedBriefingText : MonoBehaviour
 		if (typeTimer.Fired())
 		{
 			typeTimer.Reset(inputTypeSpeed);
-			// Catch up after slow frames: with 0.02 s per char and a 0.07 s frame, 3 overflows
-			// plus 1 gives 4 chars.
+			// Catch up after slow frames: with 0.02 s per char and a 0.07 s frame, 2 overflows
+			// plus 1 gives 3 chars.
 			string nextChars = GetNextChars((int)typeTimer.GetOverflowTimes() + 1);
 			if (nextChars.Length > 0)
 			{

@@ -21,6 +21,11 @@ public class Timer
     /// GetOverflowTimes counts.
     /// </summary>
     private float elapsed = 0.0f;
+    /// <summary>
+    /// GetOverflowTimes as the Reset found it, so that a caller that resets before reading still
+    /// gets the overrun of the firing it answers.
+    /// </summary>
+    private float overflowTimesAtReset = 0.0f;
     private float scale = 1.0f;
     private string alias = string.Empty;
     private bool firedOnceTaken = false;
@@ -109,11 +114,12 @@ public class Timer
     }
 
     /// <summary>
-    /// Starts a new countdown of the given length. The scale and alias are kept, and a released
-    /// timer starts ticking again.
+    /// Starts a new countdown of the given length, keeping the last firing's overrun for
+    /// GetOverflowTimes. The scale and alias are kept, and a released timer starts ticking again.
     /// </summary>
     public void Reset(float _seconds)
     {
+        overflowTimesAtReset = GetOverflowTimes();
         duration = _seconds;
         elapsed = 0.0f;
         firedOnceTaken = false;
@@ -168,15 +174,21 @@ public class Timer
     }
 
     /// <summary>
-    /// How many whole lengths have run past the firing point, 0 before then. A typing timer of 0.02
-    /// s that fires on a 0.07 s frame has overrun by 0.05 s, so this gives 2: with the firing step
-    /// itself, 3 steps are due.
+    /// How many whole lengths the last firing ran past its firing point, the same before and after
+    /// the Reset that follows it; 0 before the first firing and for a zero length. A typing timer
+    /// of 0.02 s that fires on a 0.07 s frame has overrun by 0.05 s, so this gives 2: with the
+    /// firing step itself, 3 steps are due.
     /// </summary>
     public float GetOverflowTimes()
     {
-        if (duration <= 0.0f || elapsed < duration)
+        if (duration <= 0.0f)
         {
             return 0.0f;
+        }
+
+        if (elapsed < duration)
+        {
+            return overflowTimesAtReset;
         }
 
         return Mathf.Floor((elapsed - duration) / duration);

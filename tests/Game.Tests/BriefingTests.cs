@@ -2,6 +2,8 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Text.Json;
+using TMPro;
+using UnityEngine;
 using Xunit;
 
 public class BriefingTests
@@ -40,6 +42,26 @@ public class BriefingTests
             JsonElement saves = JsonDocument.Parse(File.ReadAllText(Path.Combine(play.Data, "zarya1_saves.json"))).RootElement;
             JsonElement active = saves.GetProperty("saves")[int.Parse(saves.GetProperty("active").GetString())];
             Assert.Equal("1", active.GetProperty("briefingCompleted").GetString());
+        }
+    }
+
+    // A 0.07 s frame overruns a 0.02 s typing timer by two lengths: the briefing's text, which
+    // resets its timer before it reads the overrun, types as many characters as the feed's, which
+    // reads it first.
+    [Fact]
+    public void ASlowFrameTypesTheSameCharactersWhetherTheOverrunIsReadBeforeOrAfterTheReset()
+    {
+        using (new Play())
+        {
+            GameObject briefing = new GameObject("Briefing");
+            briefing.AddComponent<TextMeshProUGUI>().text = "ABCDEFGH";
+            briefing.AddComponent<AnimatedBriefingText>();
+            GameObject feed = new GameObject("Feed");
+            feed.AddComponent<TextMeshProUGUI>();
+            feed.AddComponent<TypedTextManagerSimplified>().Initialize("ABCDEFGH", 0.02f);
+            Player.Step(0.07f);
+            Assert.Equal("ABC", briefing.GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("ABC", feed.GetComponent<TextMeshProUGUI>().text);
         }
     }
 
