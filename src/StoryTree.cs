@@ -865,9 +865,9 @@ public class StoryTree
                 }
                 else if (StoryNode.StringToStoryNodeType(result[0]) == StoryNodeType.MetaTimer)
                 {
-                    // This condition is true for every index, so every field after the type keeps
-                    // its spaces.
-                    if (resultIndex >= 1 || resultIndex <= 3)
+                    // Fields 1 to 3, the text, the option and the notice, keep their spaces; the
+                    // timer type after them does not.
+                    if (resultIndex >= 1 && resultIndex <= 3)
                     {
                         hasFirstParam = true;
                     }

@@ -1,6 +1,8 @@
 // The story tree built from the shipped data in StreamingAssets: meta and speaker parsing,
 // junctions, and the flag conditions that Story.StepForward applies.
+using System.IO;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class StoryTreeTests
@@ -69,6 +71,18 @@ public class StoryTreeTests
             StoryNode over = Node("over");
             Assert.Equal((StoryNodeType.Chat, GameStatusType.GameOver, NpcType.System, 2), (over.type, over.gameStatusType, over.npcType, over.debriefingMessage));
             Assert.Equal(new[] { "Signal lost.", "Сигнал потерян." }, over.npcText);
+        }
+    }
+
+    // Only a timer's text, option and notice keep their spaces; the shipped timer writes its type
+    // as "; xs".
+    [Fact]
+    public void ATimerTypeWrittenAfterASpaceStillParses()
+    {
+        using (new Play())
+        {
+            Assert.Contains("antenna; xs]", File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "Paid", "storyEnglish.json")));
+            Assert.Equal((TimerType.XS, "Savvy is fixing the antenna"), (Node("timer1").timerType, Node("timer1").timerNotice[0]));
         }
     }
 
