@@ -51,12 +51,22 @@ public static partial class Scenes
         // After the descent: the three operations, faded in and out over the transmission.
         PostDescentViewManager post = Add<PostDescentViewManager>("PostDescentView", canvas, false);
         post.unseedLogo = Add<Image>("UnseedLogo", post.transform).gameObject;
-        post.operation1 = Add<Image>("Operation1", post.transform).gameObject;
-        post.operation2 = Add<Image>("Operation2", post.transform).gameObject;
-        post.operation3 = Add<Image>("Operation3", post.transform).gameObject;
+        post.operation1 = WordedImage("Operation1", post.transform, "operation1").gameObject;
+        post.operation2 = WordedImage("Operation2", post.transform, "operation2").gameObject;
+        post.operation3 = WordedImage("Operation3", post.transform, "operation3").gameObject;
         tvm.postDescentView = Replace(tvm.postDescentView, post.gameObject);
         tvm.postDescentViewCanvasGroup = post.gameObject.AddComponent<CanvasGroup>();
         tvm.postDescentViewManager = post;
+    }
+
+    // An image whose art carries words: it starts on the English art (Resources/) and follows the
+    // language.
+    private static Image WordedImage(string name, Transform parent, string art)
+    {
+        Image image = Add<Image>(name, parent);
+        image.sprite = new Sprite { name = art + "_English@SD" };
+        image.gameObject.AddComponent<LocalizationManagerImage>();
+        return image;
     }
 
     // Drops a blank object that a generic Fill made for a field, for the one built here.

@@ -211,6 +211,24 @@ public class EventsTests
         }
     }
 
+    // The first operation after the descent carries words: its art follows the language that the
+    // settings switch while it shows.
+    [Fact]
+    public void TheOperationsArtFollowsTheLanguageSwitchedInTheSettings()
+    {
+        using (Play play = new Play())
+        {
+            Enter(play, "bio1");
+            play.Run("wait 25", "click ButtonSettings");
+            Image operation = Transmission().postDescentViewManager.operation1.GetComponent<Image>();
+            Assert.True(operation.gameObject.activeInHierarchy);
+            play.Run("click ButtonLanguage");
+            Assert.Equal("operation1_Russian@SD", operation.sprite.name);
+            play.Run("click ButtonLanguage");
+            Assert.Equal("operation1_English@SD", operation.sprite.name);
+        }
+    }
+
     [Fact]
     public void TheLinkSwitchesRelaysAsTheFirstPassesTheMoonsFarSide()
     {
