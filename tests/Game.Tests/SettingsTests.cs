@@ -52,6 +52,23 @@ public class SettingsTests
         }
     }
 
+    // Censoring, on at first, puts the language's marker for a listed word in the story's lines.
+    [Theory]
+    [InlineData(new string[0], "Antenna is up. The signal is <color=#535353>[censored]<color=#000000>.")]
+    [InlineData(new[] { "click ButtonCensoring" }, "Antenna is up. The signal is shit.")]
+    [InlineData(new[] { "click ButtonLanguage" }, "Антенна стоит. Сигнал — <color=#535353>[нецензурно]<color=#000000>.")]
+    [InlineData(new[] { "click ButtonLanguage", "click ButtonCensoring" }, "Антенна стоит. Сигнал — дерьмо.")]
+    public void CensoringHidesAListedWordOfTheStoryInEitherLanguage(string[] settings, string line)
+    {
+        using (Play play = new Play())
+        {
+            play.EnterMain();
+            play.Run("click ButtonSettings");
+            play.Run(settings);
+            Assert.Contains("text: NpcText: " + line, play.Run("click ButtonClose", "click ButtonIncomingTransmission", "wait 6", "screen"));
+        }
+    }
+
     [Fact]
     public void SwitchingToANewSlotAsksThenReloadsIntoItsBriefingAndStays()
     {
