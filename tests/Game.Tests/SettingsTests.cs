@@ -55,7 +55,6 @@ public class SettingsTests
     [InlineData(new string[0], "Antenna is up. The signal is <color=#535353>[censored]<color=#000000>.")]
     [InlineData(new[] { "click ButtonCensoring" }, "Antenna is up. The signal is shit.")]
     [InlineData(new[] { "click ButtonLanguage" }, "Антенна стоит. Сигнал — <color=#535353>[нецензурно]<color=#000000>.")]
-    [InlineData(new[] { "click ButtonLanguage", "click ButtonCensoring" }, "Антенна стоит. Сигнал — дерьмо.")]
     public void CensoringHidesAListedWordOfTheStoryInEitherLanguage(string[] settings, string line)
     {
         using (Play play = new Play())

@@ -1,8 +1,6 @@
 // The story tree built from the shipped data in StreamingAssets: meta and speaker parsing,
 // junctions, and the flag conditions that Story.StepForward applies.
-using System.IO;
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 public class StoryTreeTests
@@ -36,6 +34,7 @@ public class StoryTreeTests
             Assert.Equal((StoryNodeType.Chat, NpcType.Unknown), (noise.type, noise.npcType));
             Assert.Equal(new[] { "[corrupted]", "[повреждено]" }, noise.npcText);
 
+            // Written "...; xs]": only the text, option and notice keep their spaces.
             StoryNode timer = Node("timer1");
             Assert.Equal((StoryNodeType.Chat, NpcType.Savvy, TimerType.XS, false), (timer.type, timer.npcType, timer.timerType, timer.timerLengthUnknown));
             Assert.Equal("Fixing the antenna. Give me time.", timer.npcText[0]);
@@ -71,18 +70,6 @@ public class StoryTreeTests
             StoryNode over = Node("over");
             Assert.Equal((StoryNodeType.Chat, GameStatusType.GameOver, NpcType.System, 2), (over.type, over.gameStatusType, over.npcType, over.debriefingMessage));
             Assert.Equal(new[] { "Signal lost.", "Сигнал потерян." }, over.npcText);
-        }
-    }
-
-    // Only a timer's text, option and notice keep their spaces; the shipped timer writes its type
-    // as "; xs".
-    [Fact]
-    public void ATimerTypeWrittenAfterASpaceStillParses()
-    {
-        using (new Play())
-        {
-            Assert.Contains("antenna; xs]", File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "Paid", "storyEnglish.json")));
-            Assert.Equal((TimerType.XS, "Savvy is fixing the antenna"), (Node("timer1").timerType, Node("timer1").timerNotice[0]));
         }
     }
 
