@@ -12,18 +12,22 @@ public class MailButtonManager : MonoBehaviour
 
 	private float horizontalOffset = 256f;
 
+	private Vector2 shownPosition;
+
 	private bool isInteractable = true;
 
 	private void Awake()
 	{
 		RectTransform rectTransform = gameObject.GetComponent<RectTransform>();
-		// Starts the button shifted off to the right by the offset; showing slides it back by the
-		// same amount.
+		// Starts the button shifted off to the right by the offset; showing slides it back to where
+		// it was placed.
+		shownPosition = rectTransform.anchoredPosition;
 		rectTransform.anchoredPosition += new Vector2(horizontalOffset, 0f);
 	}
 
 	private void OnEnable()
 	{
+		isInteractable = true;
 		StartCoroutine(AnimateButtonShow());
 	}
 
@@ -31,13 +35,17 @@ public class MailButtonManager : MonoBehaviour
 	{
 		yield return new WaitForSeconds(2f);
 
+		// Hidden before it showed, it stays hidden.
+		if (!isInteractable)
+		{
+			yield break;
+		}
+
 		AudioManager.Instance.PlaySfx("got_mail");
 
 		RectTransform rectTransform = gameObject.GetComponent<RectTransform>();
 
-		// Target is worked out from the current position, so showing or hiding while a slide runs
-		// ends up off by part of the offset.
-		rectTransform.DOAnchorPos(rectTransform.anchoredPosition - new Vector2(horizontalOffset, 0), 0.75f, true).SetEase(Ease.OutBack);
+		rectTransform.DOAnchorPos(shownPosition, 0.75f, true).SetEase(Ease.OutBack);
 
 		angleAnimationTween = button.transform.DOShakeRotation(1.25f, new Vector3(0f, 0f, 50), 40, 10f).SetEase(Ease.OutBack).SetLoops(1000000);
 
@@ -65,20 +73,21 @@ public class MailButtonManager : MonoBehaviour
 
 		RectTransform rectTransform = gameObject.GetComponent<RectTransform>();
 
-		rectTransform.DOAnchorPos(rectTransform.anchoredPosition + new Vector2(horizontalOffset, 0), 0.75f, true).SetEase(Ease.InBack);
+		rectTransform.DOAnchorPos(shownPosition + new Vector2(horizontalOffset, 0), 0.75f, true).SetEase(Ease.InBack);
 
 		yield return null;
 	}
 
 	private void OnDisable()
 	{
+		angleAnimationTween.Complete();
 		animationLayer.DOComplete();
+		animationLayer.transform.DOKill();
 	}
 
 	public void HideButton()
 	{
-		// Guards against running the hide slide twice, which would push the button another 256
-		// units.
+		// Guards against hiding twice; each enable clears it for the next show.
 		if (isInteractable)
 		{
 			isInteractable = false;

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Text.Json;
+using DG.Tweening;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -48,6 +49,30 @@ public class BriefingTests
             JsonElement saves = JsonDocument.Parse(File.ReadAllText(Path.Combine(play.Data, "zarya1_saves.json"))).RootElement;
             JsonElement active = saves.GetProperty("saves")[int.Parse(saves.GetProperty("active").GetString())];
             Assert.Equal("1", active.GetProperty("briefingCompleted").GetString());
+        }
+    }
+
+    // Disabled and enabled, shown or hidden, the mail button slides back to its place with one
+    // shake, and hides again when clicked.
+    [Fact]
+    public void TheMailButtonShowsInPlaceAndHidesAgainEachTimeItsObjectIsReenabled()
+    {
+        using (Play play = new Play())
+        {
+            play.Run(ToLoading, ToBriefing, ToMail, "wait 1");
+            MailButtonManager mail = Play.Find<MailButtonManager>("Mail");
+            RectTransform rect = mail.GetComponent<RectTransform>();
+            Vector2 shown = rect.anchoredPosition;
+            for (int i = 0; i < 2; i++)
+            {
+                mail.gameObject.SetActive(false);
+                mail.gameObject.SetActive(true);
+                play.Run("wait 3");
+                Assert.Equal(shown, rect.anchoredPosition);
+                Assert.Equal(1, DOTween.Kill(mail.button.transform));
+                play.Run("click MailButton", "wait 1");
+                Assert.Equal(shown + new Vector2(256f, 0f), rect.anchoredPosition);
+            }
         }
     }
 
