@@ -100,7 +100,8 @@ public class EventSystemManager : MonoBehaviour
                     // AddSelectable, RemoveSelectable or Reset.
                     canSendNavigationEvents = false;
 
-                    flashCoroutine = StartCoroutine(FlashCoroutine(selectedObjects[selectedObjects.Count - 1].GetComponent<Selectable>()));
+                    GameObject last = selectedObjects[selectedObjects.Count - 1];
+                    flashCoroutine = StartCoroutine(FlashCoroutine(last != null ? last.GetComponent<Selectable>() : null));
                 }
             }
         }
@@ -214,6 +215,7 @@ public class EventSystemManager : MonoBehaviour
 
             if (true == selectLast)
             {
+                StopFlashCoroutine();
                 SelectLast(false);
             }
         }

@@ -145,6 +145,20 @@ public class SettingsTests
         }
     }
 
+    // A level whose first object is missing clears the selection and leaves navigation free.
+    [Fact]
+    public void WithAControllerALevelWithoutAnObjectToSelectClearsTheSelection()
+    {
+        using (Play play = new Play(null, true))
+        {
+            play.EnterMain();
+            EventSystemManager.Instance.AddSelectable(null, null);
+            play.Run("wait 0.1");
+            Assert.Null(EventSystem.current.currentSelectedGameObject);
+            Assert.True(EventSystem.current.sendNavigationEvents);
+        }
+    }
+
     private static string Selected(Play play, string key)
     {
         play.Run("key " + key);
