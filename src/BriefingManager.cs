@@ -96,10 +96,10 @@ public class BriefingManager : MonoBehaviour {
     void OnEnable() {
         recordFps = false;
         _averageFps = 0f;
-        // Starting the frame count at 1 keeps the division in Update away from zero. The running
+        // Update counts each frame before it divides, so the count starts at 0. The running
         // average then sums every frame since the panel opened. For example, three frames at 60
-        // fps give 180 / 4 = 45.
-        _averageFpsFrames = 1;
+        // fps give 180 / 3 = 60.
+        _averageFpsFrames = 0;
         SaveManager.averageFps = 0f;
 
         UnityAnalyticsWrapper.LogEvent(EventName.onBoarding.ToString(),
@@ -490,7 +490,7 @@ public class BriefingManager : MonoBehaviour {
                 // The tween only changes the lineRight field. Update copies it into lineRect every
                 // frame while lineRect is set.
                 DOTween.To(() => { return lineRight; }, x => { lineRight = x; }, 0f, 0.7f).SetEase(Ease.OutQuad);
-                DOTween.To(() => { return nextGroup.alpha; }, x => { nextGroup.alpha = x; }, 1f, 1.5f).SetEase(Ease.OutQuad);
+                DOTween.To(() => { return nextGroup.alpha; }, x => { nextGroup.alpha = x; }, 1f, 1.5f).SetEase(Ease.OutQuad).target = nextGroup;
 
                 // Stop keyPair animation
                 StopCoroutineCodeKeyAnimation();
