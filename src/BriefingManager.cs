@@ -490,7 +490,7 @@ public class BriefingManager : MonoBehaviour {
                 // The tween only changes the lineRight field. Update copies it into lineRect every
                 // frame while lineRect is set.
                 DOTween.To(() => { return lineRight; }, x => { lineRight = x; }, 0f, 0.7f).SetEase(Ease.OutQuad);
-                DOTween.To(() => { return nextGroup.alpha; }, x => { nextGroup.alpha = x; }, 1f, 1.5f).SetEase(Ease.OutQuad).target = nextGroup;
+                DOTween.To(() => { return nextGroup.alpha; }, x => { nextGroup.alpha = x; }, 1f, 1.5f).SetEase(Ease.OutQuad).SetTarget(nextGroup);
 
                 // Stop keyPair animation
                 StopCoroutineCodeKeyAnimation();

@@ -213,7 +213,7 @@ public class DebriefingViewManager : MonoBehaviour {
 			// the line grows out to the right edge.
 			lineRight = Mathf.Lerp(-45, -164, 1f - Utils.GetWidescreenToiPadAspectRatioLerp());
 			DOTween.To(() => lineRight, x => lineRight = x, 0.0f, 0.7f).SetEase(Ease.OutQuad);
-			DOTween.To(() => nextGroup.alpha, x => nextGroup.alpha = x, 1f, 1.5f).SetEase(Ease.OutQuad).target = nextGroup;
+			DOTween.To(() => nextGroup.alpha, x => nextGroup.alpha = x, 1f, 1.5f).SetEase(Ease.OutQuad).SetTarget(nextGroup);
 	  	}
 
 		// Applied every frame because the tween drives a plain float, not the RectTransform.

@@ -22,6 +22,8 @@ namespace DG.Tweening
 
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
 
+        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
+
         // The tween stops running on its own and plays as the sequence's next part.
         public static Sequence Append(this Sequence s, Tween t)
         {
