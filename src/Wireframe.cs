@@ -105,8 +105,6 @@ public class Wireframe : MonoBehaviour
     // Will be called after all regular rendering is done
     void OnRenderObject()
     {
-        InitializeStaticGeometry();
-
         // Debug info
         int nTrisVisible = 0;
         long timeStampOriginal = System.DateTime.Now.Ticks;
@@ -119,6 +117,8 @@ public class Wireframe : MonoBehaviour
             Utils.LogRed("Error - linesArray is null.");
             return;
         }
+
+        InitializeStaticGeometry();
 
         if (this.lineMaterial == null)
         {
@@ -208,7 +208,7 @@ public class Wireframe : MonoBehaviour
                   Mathf.Abs(this.tempVecList[0].z - this.tempVecList[1].z) < diagonalError &&
                   Mathf.Abs(this.tempVecList[0].y - this.tempVecList[1].y) < diagonalError))
                 {
-                    bounds.SetMinMax(this.tempVecList[0], this.tempVecList[1]);
+                    bounds.SetMinMax(Vector3.Min(this.tempVecList[0], this.tempVecList[1]), Vector3.Max(this.tempVecList[0], this.tempVecList[1]));
                     // The edge is culled by its axis-aligned box against the camera frustum.
                     if (planes == null || (planes != null && GeometryUtility.TestPlanesAABB(planes, bounds)))
                     {
@@ -216,7 +216,7 @@ public class Wireframe : MonoBehaviour
                         float averageY = (this.tempVecList[0].y + this.tempVecList[1].y) / 2;
                         // Normalised height raised to lineColorsLerpPower. For example, with min
                         // 0, max 2, average 1 and power 2, the result is 0.25.
-                        float colorLerp = Mathf.Pow((averageY - this.minHeight) / (this.maxHeight - this.minHeight), this.lineColorsLerpPower);
+                        float colorLerp = Mathf.Pow(Mathf.InverseLerp(this.minHeight, this.maxHeight, averageY), this.lineColorsLerpPower);
 
                         // Drawing Code - Draw a lines between pairs of vertices in the current triangle
                         GL.Color(Color.Lerp(this.lineColorBottom, this.lineColorTop, colorLerp));
@@ -239,12 +239,12 @@ public class Wireframe : MonoBehaviour
                   Mathf.Abs(this.tempVecList[1].z - this.tempVecList[2].z) < diagonalError &&
                   Mathf.Abs(this.tempVecList[1].y - this.tempVecList[2].y) < diagonalError))
                 {
-                    bounds.SetMinMax(this.tempVecList[1], this.tempVecList[2]);
+                    bounds.SetMinMax(Vector3.Min(this.tempVecList[1], this.tempVecList[2]), Vector3.Max(this.tempVecList[1], this.tempVecList[2]));
                     if (planes == null || (planes != null && GeometryUtility.TestPlanesAABB(planes, bounds)))
                     {
 
                         float averageY = (this.tempVecList[1].y + this.tempVecList[2].y) / 2;
-                        float colorLerp = Mathf.Pow((averageY - this.minHeight) / (this.maxHeight - this.minHeight), this.lineColorsLerpPower);
+                        float colorLerp = Mathf.Pow(Mathf.InverseLerp(this.minHeight, this.maxHeight, averageY), this.lineColorsLerpPower);
 
                         // Drawing Code - Draw a lines between pairs of vertices in the current triangle
                         GL.Color(Color.Lerp(this.lineColorBottom, this.lineColorTop, colorLerp));
@@ -266,12 +266,12 @@ public class Wireframe : MonoBehaviour
                   Mathf.Abs(this.tempVecList[0].z - this.tempVecList[2].z) < diagonalError &&
                   Mathf.Abs(this.tempVecList[0].y - this.tempVecList[2].y) < diagonalError))
                 {
-                    bounds.SetMinMax(this.tempVecList[0], this.tempVecList[2]);
+                    bounds.SetMinMax(Vector3.Min(this.tempVecList[0], this.tempVecList[2]), Vector3.Max(this.tempVecList[0], this.tempVecList[2]));
                     if (planes == null || (planes != null && GeometryUtility.TestPlanesAABB(planes, bounds)))
                     {
 
                         float averageY = (this.tempVecList[0].y + this.tempVecList[2].y) / 2;
-                        float colorLerp = Mathf.Pow((averageY - this.minHeight) / (this.maxHeight - this.minHeight), this.lineColorsLerpPower);
+                        float colorLerp = Mathf.Pow(Mathf.InverseLerp(this.minHeight, this.maxHeight, averageY), this.lineColorsLerpPower);
 
                         // Drawing Code - Draw a lines between pairs of vertices in the current triangle
                         GL.Color(Color.Lerp(this.lineColorBottom, this.lineColorTop, colorLerp));

@@ -94,8 +94,6 @@ public class WireframeFallof : MonoBehaviour
     // Will be called after all regular rendering is done
     void OnRenderObject()
     {
-        InitializeStaticGeometry();
-
         // Debug info
         int nTrisVisible = 0;
         long timeStampOriginal = System.DateTime.Now.Ticks;
@@ -108,6 +106,8 @@ public class WireframeFallof : MonoBehaviour
             Utils.LogRed("Error - linesArray is null.");
             return;
         }
+
+        InitializeStaticGeometry();
 
         if (this.lineMaterial == null)
         {
@@ -169,7 +169,7 @@ public class WireframeFallof : MonoBehaviour
                   Mathf.Abs(this.tempVecList[0].z - this.tempVecList[1].z) < diagonalError &&
                   Mathf.Abs(this.tempVecList[0].y - this.tempVecList[1].y) < diagonalError))
                 {
-                    bounds.SetMinMax(this.tempVecList[0], this.tempVecList[1]);
+                    bounds.SetMinMax(Vector3.Min(this.tempVecList[0], this.tempVecList[1]), Vector3.Max(this.tempVecList[0], this.tempVecList[1]));
                     if (planes == null || (planes != null && GeometryUtility.TestPlanesAABB(planes, bounds)))
                     {
 
@@ -211,7 +211,7 @@ public class WireframeFallof : MonoBehaviour
                   Mathf.Abs(this.tempVecList[1].z - this.tempVecList[2].z) < diagonalError &&
                   Mathf.Abs(this.tempVecList[1].y - this.tempVecList[2].y) < diagonalError))
                 {
-                    bounds.SetMinMax(this.tempVecList[1], this.tempVecList[2]);
+                    bounds.SetMinMax(Vector3.Min(this.tempVecList[1], this.tempVecList[2]), Vector3.Max(this.tempVecList[1], this.tempVecList[2]));
                     if (planes == null || (planes != null && GeometryUtility.TestPlanesAABB(planes, bounds)))
                     {
 
@@ -247,7 +247,7 @@ public class WireframeFallof : MonoBehaviour
                   Mathf.Abs(this.tempVecList[0].z - this.tempVecList[2].z) < diagonalError &&
                   Mathf.Abs(this.tempVecList[0].y - this.tempVecList[2].y) < diagonalError))
                 {
-                    bounds.SetMinMax(this.tempVecList[0], this.tempVecList[2]);
+                    bounds.SetMinMax(Vector3.Min(this.tempVecList[0], this.tempVecList[2]), Vector3.Max(this.tempVecList[0], this.tempVecList[2]));
                     if (planes == null || (planes != null && GeometryUtility.TestPlanesAABB(planes, bounds)))
                     {
                         float colorLerp1 = (1.0f - Mathf.Clamp01(dist1 / this.opacityFalloffMagnitude));
