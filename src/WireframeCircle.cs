@@ -109,7 +109,7 @@ public class WireframeCircle : MonoBehaviour
         GL.Begin(GL.LINES);
         // Draws one segment, then skips skipNSegments. With 2, segments 0, 3, 6 and so on are
         // drawn.
-        int iSkippedSegments = this.skipNSegments;
+        int iSkippedSegments = 0;
         for (int i = 0; i < pointsArray.Length - 1; i++)
         {
             if (iSkippedSegments == 0)
