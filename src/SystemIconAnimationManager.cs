@@ -46,10 +46,10 @@ public class SystemIconAnimationManager : MonoBehaviour
     {
         KillTweens();
 
-        // 3600 degrees over 30 seconds is ten turns, about 120 degrees per second, played once
-        // with no loop.
-        tweens.Add(planetSmallPivot.GetComponent<RectTransform>().DORotate(new Vector3(0.0f, 0.0f, 3600.0f), 30.0f, RotateMode.FastBeyond360));
-        tweens.Add(planetBigPivot.GetComponent<RectTransform>().DORotate(new Vector3(0.0f, 0.0f, 3600.0f), 30.0f, RotateMode.FastBeyond360));
+        // 3600 degrees over 30 seconds is ten turns, about 120 degrees per second, looped until
+        // the next state change.
+        tweens.Add(planetSmallPivot.GetComponent<RectTransform>().DORotate(new Vector3(0.0f, 0.0f, 3600.0f), 30.0f, RotateMode.FastBeyond360).SetLoops(-1));
+        tweens.Add(planetBigPivot.GetComponent<RectTransform>().DORotate(new Vector3(0.0f, 0.0f, 3600.0f), 30.0f, RotateMode.FastBeyond360).SetLoops(-1));
 
         planetSmall.color = new Color(1.0f, 1.0f, 1.0f, 1.00f);
         planetBig.color = new Color(1.0f, 1.0f, 1.0f, 1.00f);
