@@ -52,8 +52,10 @@ public class AnimatedHullManager : MonoBehaviour {
         hullCritical.gameObject.SetActive(true);
         hullDamaged.gameObject.SetActive(true);
 
-        // Each event builds a new sequence into this field, so only the latest one is killed on
-        // disable.
+        // A repeated event replaces the running sequence, so only one flashes the overlay.
+        if (animationSequence != null)
+            animationSequence.Kill();
+
         animationSequence = DOTween.Sequence();
 
         // One cycle is 0.2 s (0.05 s in, hold, 0.05 s out, hold); a million loops stands in for

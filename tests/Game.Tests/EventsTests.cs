@@ -212,6 +212,28 @@ public class EventsTests
         }
     }
 
+    // A repeated hull-damage event leaves one flashing of the damaged overlay, and leaving the
+    // descent stops it.
+    [Fact]
+    public void ARepeatedHullDamageStopsFlashingWhenTheDescentEnds()
+    {
+        using (Play play = new Play())
+        {
+            Enter(play, "bio1");
+            play.Run("wait 20");
+            Image damaged = Play.Find<AnimatedHullManager>("Hull").hullDamaged;
+            EventManager.Instance.BroadcastEvent("OnHullDamaged");
+            play.Run("wait 5");
+            Assert.False(damaged.gameObject.activeInHierarchy);
+            float alpha = damaged.color.a;
+            for (int i = 0; i < 4; i++)
+            {
+                play.Run("wait 0.05");
+                Assert.Equal(alpha, damaged.color.a);
+            }
+        }
+    }
+
     // The first operation after the descent carries words: its art follows the language that the
     // settings switch while it shows.
     [Fact]
