@@ -81,6 +81,13 @@ public class TransmissionViewCameraManager : MonoBehaviour
 
         StopCoroutineChangeToLrocFalse();
         StopCoroutineChangeToLrocTrue();
+
+        // A change cut short leaves the frame rate lowered and the skybox camera held on.
+        if (lrocChangeInProgress)
+        {
+            lrocChangeInProgress = false;
+            FpsManager.Instance.ResetFps();
+        }
     }
 
     private void StopCoroutineChangeToLrocFalse()
@@ -160,7 +167,7 @@ public class TransmissionViewCameraManager : MonoBehaviour
         if (QualityIndex.Instance.GetIndex() == QualityIndexType.High || QualityIndex.Instance.GetIndex() == QualityIndexType.Ultra)
         {
             // Adds 23 to 28 degrees of world yaw and back, on High and Ultra only.
-            transmissionCamera.transform.DORotate(new Vector3(transmissionCamera.transform.localRotation.x, Utils.RandFloat(23.0f, 28.0f), transmissionCamera.transform.localRotation.z), animationTime, RotateMode.WorldAxisAdd).SetEase(Ease.InOutSine).SetLoops(100000, LoopType.Yoyo);
+            transmissionCamera.transform.DORotate(new Vector3(0.0f, Utils.RandFloat(23.0f, 28.0f), 0.0f), animationTime, RotateMode.WorldAxisAdd).SetEase(Ease.InOutSine).SetLoops(100000, LoopType.Yoyo);
         }
     }
 

@@ -252,6 +252,25 @@ public class EventsTests
         }
     }
 
+    // Leaving the transmission while its camera changes relays puts the frame rate back, and the
+    // skybox camera is hidden again past its yaw when the transmission shows once more.
+    [Fact]
+    public void LeavingDuringARelayChangeRestoresTheFrameRateAndTheSkyboxCamera()
+    {
+        using (Play play = new Play())
+        {
+            Enter(play);
+            play.Run("wait 2");
+            int fps = Application.targetFrameRate;
+            play.Run("wait 11");
+            Assert.Equal(10, Application.targetFrameRate);
+            play.Run("click ButtonBack", "wait 2");
+            Assert.Equal(fps, Application.targetFrameRate);
+            play.Run("click ButtonIncomingTransmission", "wait 2");
+            Assert.False(Transmission().transmissionViewCamera.GetComponent<TransmissionViewCameraManager>().skyboxCamera.gameObject.activeSelf);
+        }
+    }
+
     [Fact]
     public void TheLinkSwitchesRelaysAsTheFirstPassesTheMoonsFarSide()
     {
