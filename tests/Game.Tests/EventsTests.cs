@@ -212,6 +212,28 @@ public class EventsTests
         }
     }
 
+    // A repeated hull-damage event leaves one flashing of the damaged overlay, and leaving the
+    // descent stops it.
+    [Fact]
+    public void ARepeatedHullDamageStopsFlashingWhenTheDescentEnds()
+    {
+        using (Play play = new Play())
+        {
+            Enter(play, "bio1");
+            play.Run("wait 20");
+            Image damaged = Play.Find<AnimatedHullManager>("Hull").hullDamaged;
+            EventManager.Instance.BroadcastEvent("OnHullDamaged");
+            play.Run("wait 5");
+            Assert.False(damaged.gameObject.activeInHierarchy);
+            float alpha = damaged.color.a;
+            for (int i = 0; i < 4; i++)
+            {
+                play.Run("wait 0.05");
+                Assert.Equal(alpha, damaged.color.a);
+            }
+        }
+    }
+
     // The first operation after the descent carries words: its art follows the language that the
     // settings switch while it shows.
     [Fact]
@@ -227,6 +249,25 @@ public class EventsTests
             Assert.Equal("operation1_Russian@SD", operation.sprite.name);
             play.Run("click ButtonLanguage");
             Assert.Equal("operation1_English@SD", operation.sprite.name);
+        }
+    }
+
+    // Leaving the transmission while its camera changes relays puts the frame rate back, and the
+    // skybox camera is hidden again past its yaw when the transmission shows once more.
+    [Fact]
+    public void LeavingDuringARelayChangeRestoresTheFrameRateAndTheSkyboxCamera()
+    {
+        using (Play play = new Play())
+        {
+            Enter(play);
+            play.Run("wait 2");
+            int fps = Application.targetFrameRate;
+            play.Run("wait 11");
+            Assert.Equal(10, Application.targetFrameRate);
+            play.Run("click ButtonBack", "wait 2");
+            Assert.Equal(fps, Application.targetFrameRate);
+            play.Run("click ButtonIncomingTransmission", "wait 2");
+            Assert.False(Transmission().transmissionViewCamera.GetComponent<TransmissionViewCameraManager>().skyboxCamera.gameObject.activeSelf);
         }
     }
 
