@@ -46,9 +46,6 @@ public class CommSystemManager : MonoBehaviour {
 	}
 
     public void Initialize (string _text, float _typeSpeed, int _framesToWaitUntilLayoutIgnore = 0) {
-		// The end image is always switched off here, so ResetAnimation hides it even on a fresh
-		// line.
-		this.showPostTypeAnimationIfAvailable = false;
         this.framesToWaitUntilLayoutIgnore = _framesToWaitUntilLayoutIgnore;
 		this.typeCharacterIndex = 0;
         this.renderedText = string.Empty;

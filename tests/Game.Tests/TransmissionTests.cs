@@ -1,3 +1,4 @@
+using UnityEngine.UI;
 using Xunit;
 
 public class TransmissionTests
@@ -29,6 +30,19 @@ public class TransmissionTests
             Assert.DoesNotContain("Staying put.", after);
             Assert.DoesNotContain("We never saw that cave.", after);
             Assert.DoesNotContain("button: ChoiceSquaredText1(Clone): Stay at the lander.", after);
+        }
+    }
+
+    [Fact]
+    public void TheSystemLineShowsItsEndImageOnceTyped()
+    {
+        using (Play play = new Play())
+        {
+            ToTransmission(play);
+            Assert.Contains("text: SystemText: SIGNAL STRENGTH 40%", play.Run("wait 10", "screen"));
+            Image end = Play.Find<CommSystemManager>("CommSystem1(Clone)").postTypeAnimation;
+            Assert.True(end.gameObject.activeSelf);
+            Assert.Equal(1.0f, end.color.a);
         }
     }
 
@@ -73,6 +87,7 @@ public class TransmissionTests
             Assert.Contains("text: NpcText: Staying put.", resumed);
             Assert.Contains("text: NpcText: We never saw that cave.", resumed);
             Assert.Contains("text: NoticeText: Savvy is fixing the antenna", resumed);
+            Assert.False(Play.Find<CommSystemManager>("CommSystem1(Clone)").postTypeAnimation.gameObject.activeSelf);
             Assert.DoesNotContain("button: ChoiceSquaredText1(Clone): Stay at the lander.", resumed);
             Assert.DoesNotContain("The cave goes deep.", resumed);
         }
