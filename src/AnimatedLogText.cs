@@ -58,10 +58,10 @@ public class AnimatedLogText : MonoBehaviour {
 	void GenerateLines(){
 		string tmpLine = string.Empty;
 		
-		for(int c = 0; c < inputText.Length; c++) {
+		for(int c = 0; c <= inputText.Length; c++) {
 			// Splits on '\n' or the first character of newLineChar, so newLineChar must not be
-			// empty.
-			if(inputText[c] == '\n' || inputText[c] == newLineChar[0]) {
+			// empty; the end of the text closes the last line.
+			if(c == inputText.Length || inputText[c] == '\n' || inputText[c] == newLineChar[0]) {
 				// Empty segments are dropped, so repeated separators never make blank lines.
 				if(tmpLine.Length > 0) {
 					tmpLine += '\n';
@@ -83,9 +83,8 @@ public class AnimatedLogText : MonoBehaviour {
 	void GenerateRenderText() {
 		renderedText = string.Empty;
 
-		// Stops at endLine - 1, so the line being typed and the one before it are not rendered
-		// from textLines.
-		for(int c = startLine; c < endLine - 1; c++) {
+		// Stops before endLine, the line being typed, which is appended as it is typed.
+		for(int c = startLine; c < endLine; c++) {
 			renderedText += textLines[c];
 		}
 	}
@@ -155,7 +154,7 @@ public class AnimatedLogText : MonoBehaviour {
 	void Update() {
 
         if(!CanGetNextChar()) {
-            if(loopAtEnd) {
+            if(loopAtEnd && textLines.Count > 0) {
                 // Looping appends another copy of the lines, each with a fresh timestamp when
                 // appendTimeDate is set, so textLines keeps growing.
                 GenerateLines();
@@ -179,5 +178,9 @@ public class AnimatedLogText : MonoBehaviour {
 
             textObject.SetText(renderedText);
 		}
+	}
+
+	void OnDestroy() {
+		Timer.ReleaseTimer(typeTimer);
 	}
 }
