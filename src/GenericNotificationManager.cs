@@ -48,4 +48,9 @@ public class GenericNotificationManager : MonoBehaviour
             }
         }
     }
+
+    void OnDestroy()
+    {
+        Timer.ReleaseTimer(blinkTimer);
+    }
 }
