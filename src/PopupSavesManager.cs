@@ -62,12 +62,13 @@ public class PopupSavesManager : MonoBehaviour
 
     public void ResetToggles()
     {
-        // Only the active slot's reset button stays visible and clickable; an index outside 0 to 2
+        // Only the active slot's reset button is shown and clickable; an index outside 0 to 2
         // leaves the toggles unchanged.
         switch (Save.Persistent.GetActiveSaveIndex())
         {
             case 0: slot1.isOn = true;  slot2.isOn = false; slot3.isOn = false;
                     reset1.interactable = true;  reset2.interactable = false; reset3.interactable = false;
+                    reset1.gameObject.SetActive(true);
                     reset2.gameObject.SetActive(false);
                     reset3.gameObject.SetActive(false);
                     break;
@@ -75,6 +76,7 @@ public class PopupSavesManager : MonoBehaviour
             case 1: slot1.isOn = false; slot2.isOn = true;  slot3.isOn = false;
                     reset1.interactable = false; reset2.interactable = true;  reset3.interactable = false;
                     reset1.gameObject.SetActive(false);
+                    reset2.gameObject.SetActive(true);
                     reset3.gameObject.SetActive(false);
                     break;
 
@@ -82,6 +84,7 @@ public class PopupSavesManager : MonoBehaviour
                     reset1.interactable = false; reset2.interactable = false; reset3.interactable = true;
                     reset1.gameObject.SetActive(false);
                     reset2.gameObject.SetActive(false);
+                    reset3.gameObject.SetActive(true);
                     break;
         }
     }

@@ -104,6 +104,22 @@ public class SettingsTests
     }
 
     [Fact]
+    public void TheSavesPopupShowsTheResetButtonOfTheSlotActiveWhenItOpens()
+    {
+        using (Play play = new Play())
+        {
+            play.EnterMain();
+            Assert.Contains("button: ButtonReset1:", play.Run("click ButtonSaves", "screen"));
+            play.Run("click ButtonClose");
+
+            Save.Persistent.SelectSave(1);
+            string saves = play.Run("click ButtonSaves", "screen");
+            Assert.Contains("button: ButtonReset2:", saves);
+            Assert.DoesNotContain("ButtonReset1", saves);
+        }
+    }
+
+    [Fact]
     public void ATutorialClosesWithItsButtonAndItsBitStaysWithTheSlot()
     {
         using (Play play = new Play())
