@@ -25,6 +25,20 @@ public class StoreTests
     }
 
     [Fact]
+    public void AnOfferClosedWhileItFadesInEndsFadedOut()
+    {
+        using (Play play = new Play())
+        {
+            CommonViewManager common = play.EnterMain();
+            common.popupUnlockIap.SetActive(true);
+            play.Run("wait 0.1", "click ButtonClose", "wait 1");
+
+            Assert.False(common.popupUnlockIap.activeSelf);
+            Assert.Equal(0f, common.popupUnlockIap.GetComponent<CanvasGroup>().alpha);
+        }
+    }
+
+    [Fact]
     public void WatchAdWithNoAdEndsInTheAdFailedPopupAndGivesNoReward()
     {
         using (Play play = new Play())
