@@ -137,8 +137,8 @@ public class Save
 		var historyList = new JArray ();
 
 		for (int i = 0; i < commListHistory.Count; i++) {
-			// The entry for the current node is left out; restoring rebuilds history without it,
-			// and ResetHistoryListFromFull expects to find the current node to rewind from.
+			// The entries for the current node are left out, here and in the full history:
+			// loading resumes the story at that node, which adds them again.
 			if (!commListHistory [i].nodeId.Equals (nodeId)) {
 				var _obj = new JSONClass ();
 				_obj ["id"] = commListHistory [i].nodeId;
@@ -581,11 +581,11 @@ public class Save
 			// Index 0 counts as no match, as does not finding the current node; either way the
 			// history stays empty and the full history is left untouched.
 			if (nodeIndex > 0) {
-				// Walk back from the current node to the nearest entry whose nonCommNode is 0;
-				// that entry becomes the cut point and is itself excluded from both lists.
-				for (int i = nodeIndex; i >= 0; i--) {
+				// Walk back from the entry before the current node to the nearest one whose
+				// nonCommNode is 0; the cut point falls just after it, so that entry is kept.
+				for (int i = nodeIndex - 1; i >= 0; i--) {
 					if (commListHistoryFull [i].nonCommNode == 0) {
-						nodeIndex = i;
+						nodeIndex = i + 1;
 						break;
 					}
 				}

@@ -149,6 +149,24 @@ public class SamplesTests
     }
 
     [Fact]
+    public void RewindingKeepsTheHistoryUpToThePointWithItsLastLine()
+    {
+        using (Play play = new Play())
+        {
+            ToTransmissionAt(play, "samplenote", new[] { "rewindstart" });
+            for (int i = 0; i < 30 && Save.Active.nodeId != "choice2"; i++)
+            {
+                play.Run("wait 3");
+            }
+            play.Run("wait 8", "click Go deeper.", "wait 4", "click ChoiceTrapezoidRewind1(Clone)", "wait 1", "click ButtonGo", "wait 12");
+
+            Assert.Equal("rewind1", Save.Active.nodeId);
+            Assert.Equal(new[] { "samplenote", "bio1" }, Save.Active.commListHistory.Select(h => h.nodeId));
+            Assert.Equal(new[] { "samplenote", "bio1" }, Save.Active.commListHistoryFull.Select(h => h.nodeId));
+        }
+    }
+
+    [Fact]
     public void RewindingToTheFirstPointRestartsWithNothingGathered()
     {
         using (Play play = new Play())
