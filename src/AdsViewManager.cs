@@ -181,6 +181,7 @@ public class AdsViewManager : MonoBehaviour
         EventManager.Instance.BroadcastEvent("OnAnimatedStarsShow");
 
         state = AdViewState.Idle;
+        longOperationIndex = -1;
 
         textOperation.gameObject.SetActive(true);
         textOperation.SetText(Strings.Instance.GetString("plswait"));
