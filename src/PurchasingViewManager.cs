@@ -281,6 +281,7 @@ public class PurchasingViewManager : MonoBehaviour {
                 break;
 
             case UnityEngine.Purchasing.PurchaseFailureReason.Unknown:
+            default:
                 popupError.Show (Strings.Instance.GetString ("pmterror005"));
                 break;
         }
