@@ -346,9 +346,9 @@ public class SaveManager
 		globalSaves["active"] = activeSaveIndex.ToString();
 		globalSaves["ownerId"] = ownerId;
 		globalSaves["userId"] = userId;
-		// float.ToString uses the current culture, so a comma-decimal locale may write "0,9".
-		globalSaves["musicVol"] = musicVol.ToString();
-		globalSaves["sfxVol"] = sfxVol.ToString();
+		// Written in the invariant culture, so the value reads the same after the device locale changes.
+		globalSaves["musicVol"] = musicVol.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		globalSaves["sfxVol"] = sfxVol.ToString(System.Globalization.CultureInfo.InvariantCulture);
         
 
 		globalSaves["saves"] = new App42_SimpleJSON.JArray();
