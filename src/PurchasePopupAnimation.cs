@@ -55,7 +55,7 @@ public class PurchasePopupAnimation : MonoBehaviour
         popupRect.DOAnchorPos(popupRect.anchoredPosition + new Vector2(showAnimationOffsetX, showAnimationOffsetY), showAnimationTime).SetEase(Ease.OutCubic);
 
         canvasGroup.alpha = 0.0f;
-        DOTween.To(() => canvasGroup.alpha, x => canvasGroup.alpha = x, 1.00f, showAnimationTime).SetEase(Ease.OutCubic).target = canvasGroup;
+        DOTween.To(() => canvasGroup.alpha, x => canvasGroup.alpha = x, 1.00f, showAnimationTime).SetEase(Ease.OutCubic).SetTarget(canvasGroup);
     }
 
     public void Hide()
@@ -70,7 +70,7 @@ public class PurchasePopupAnimation : MonoBehaviour
         canvasGroup.DOComplete();
 
         canvasGroup.alpha = 1.0f;
-        DOTween.To(() => canvasGroup.alpha, x => canvasGroup.alpha = x, 0.00f, hideAnimationTime).SetEase(Ease.InCubic).target = canvasGroup;
+        DOTween.To(() => canvasGroup.alpha, x => canvasGroup.alpha = x, 0.00f, hideAnimationTime).SetEase(Ease.InCubic).SetTarget(canvasGroup);
     }
 
     void OnHideComplete()
