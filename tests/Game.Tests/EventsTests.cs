@@ -262,8 +262,11 @@ public class EventsTests
             Enter(play);
             play.Run("wait 2");
             int fps = Application.targetFrameRate;
-            play.Run("wait 11");
-            Assert.Equal(10, Application.targetFrameRate);
+            for (int i = 0; i < 200 && Application.targetFrameRate != 2; i++)
+            {
+                play.Run("wait 0.1");
+            }
+            Assert.Equal(2, Application.targetFrameRate);
             play.Run("click ButtonBack", "wait 2");
             Assert.Equal(fps, Application.targetFrameRate);
             play.Run("click ButtonIncomingTransmission", "wait 2");

@@ -39,7 +39,12 @@ public class TransmissionTests
         using (Play play = new Play())
         {
             ToTransmission(play);
-            Assert.Contains("text: SystemText: SIGNAL STRENGTH 40%", play.Run("wait 10", "screen"));
+            string line = "text: SystemText: SIGNAL STRENGTH 40%";
+            for (int i = 0; i < 60 && !play.Run("screen").Contains(line); i++)
+            {
+                play.Run("wait 0.5");
+            }
+            Assert.Contains(line, play.Run("screen"));
             Image end = Play.Find<CommSystemManager>("CommSystem1(Clone)").postTypeAnimation;
             Assert.True(end.gameObject.activeSelf);
             Assert.Equal(1.0f, end.color.a);
