@@ -14,9 +14,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
         if (timerNoticeList.Count > 0) {
             // The remaining save time is scaled by the balance coefficient for the current node's
             // timer type, then cut down to whole units by the int cast for display.
-            float _tempTimeOverride = Save.Active.GetTimerRemainingTime() * StoryTimersBalance.Instance.GetTimerRealTimeCoefficient(storyManager.Step.node.timerType);
-            
-            timerNoticeList[0].GetComponent<CommTimerNoticeManager>().UpdateETA((int)_tempTimeOverride);
+            timerNoticeList[0].GetComponent<CommTimerNoticeManager>().UpdateETA((int)(Save.Active.GetTimerRemainingTime() * StoryTimersBalance.Instance.GetTimerRealTimeCoefficient(storyManager.Step.node.timerType)));
         }
     }
 

@@ -18,7 +18,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
         for (int i = 0; i < Save.Active.commListHistory.Count; i++) {
             GameObject historyCommInstance;
             if (Save.Active.commListHistory[i].nodeId.Equals("rewindnotice")) {
-                historyCommInstance = Instantiate(commRewindNoticePrefab) as GameObject;
+                historyCommInstance = Instantiate(commRewindNoticePrefab);
                 historyCommInstance.transform.SetParent(commParentTransformCenterRewindNotice, false);
                 historyCommInstance.GetComponent<CommRewindNoticeManager>().Initialize();
                 for (int j = 0; j < 2; j++) {
@@ -43,7 +43,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
                 if (storyHistory.Step.node != null) {
                     if (storyHistory.Step.node.type == StoryNodeType.Chat) {
                         if (storyHistory.Step.node.bioType != BioType.NA) {
-                            historyCommInstance = Instantiate(commBioPrefab[scaleIndex]) as GameObject;
+                            historyCommInstance = Instantiate(commBioPrefab[scaleIndex]);
                             historyCommInstance.transform.SetParent(commParentTransformTheirs, false);
                             historyCommInstance.GetComponent<CommBioManager>().Initialize(
                                 storyHistory.Step.GetNpcNameBasedOnNpcType(storyHistory.Step.node.npcType), 
@@ -55,7 +55,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
                             SaveCommToList(historyCommInstance, false, false, false);
                             MoveCommListDown(Save.Active.commListHistory[i].height);
                         } else if (storyHistory.Step.node.choiceAvailable && Save.Active.commListHistory[i].choiceIndex >= 0) {
-                            historyCommInstance = Instantiate(commChoicePrefab[scaleIndex]) as GameObject;
+                            historyCommInstance = Instantiate(commChoicePrefab[scaleIndex]);
                             historyCommInstance.transform.SetParent(commParentTransformOurs, false);
                             historyCommInstance.GetComponent<CommChoiceManager>().Initialize(storyHistory.Step.GetChoiceTextLocalized(Save.Active.commListHistory[i].choiceIndex), 1);
                             for (int j = 0; j < 2; j++) {
@@ -71,7 +71,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
                                 case NpcType.Bones:
                                 case NpcType.Sarge:
                                 case NpcType.Unknown:
-                                    historyCommInstance = Instantiate(commNpcPrefab[scaleIndex]) as GameObject;
+                                    historyCommInstance = Instantiate(commNpcPrefab[scaleIndex]);
                                     historyCommInstance.transform.SetParent(commParentTransformTheirs, false);
                                     historyCommInstance.GetComponent<CommNpcManager>().Initialize(
                                         storyHistory.Step.GetNpcNameLocalized(storyHistory.Step.node.npcType), 
@@ -84,7 +84,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
                                     MoveCommListDown(Save.Active.commListHistory[i].height);
                                     break;
                                 case NpcType.System:
-                                    historyCommInstance = Instantiate(commSystemPrefab[scaleIndex]) as GameObject;
+                                    historyCommInstance = Instantiate(commSystemPrefab[scaleIndex]);
                                     historyCommInstance.transform.SetParent(commParentTransformOurs, false);
                                     CommSystemManager historyCommSystemManager = historyCommInstance.GetComponent<CommSystemManager>();
                                     // System comms are created deactivated, so the history text is
@@ -101,7 +101,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
                                     MoveCommListDown(Save.Active.commListHistory[i].height);
                                     break;
                                 case NpcType.SystemLeft:
-                                    historyCommInstance = Instantiate(commSamplePrefab[scaleIndex]) as GameObject;
+                                    historyCommInstance = Instantiate(commSamplePrefab[scaleIndex]);
                                     historyCommInstance.transform.SetParent(commParentTransformTheirs, false);
                                     historyCommSystemManager = historyCommInstance.GetComponent<CommSystemManager>();
                                     historyCommSystemManager.InitializeDeactivated(storyHistory.Step.GetNpcTextLocalized(false), systemTypeSpeed, 1);
@@ -114,7 +114,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
                             }
                         }
                     } else if (storyHistory.Step.node.type == StoryNodeType.MetaSecretStart) {
-                        historyCommInstance = Instantiate(commSystemPrefab[scaleIndex]) as GameObject;
+                        historyCommInstance = Instantiate(commSystemPrefab[scaleIndex]);
                         historyCommInstance.transform.SetParent(commParentTransformOurs, false);
                         CommSystemManager historyCommSystemManager = historyCommInstance.GetComponent<CommSystemManager>();
                         historyCommSystemManager.InitializeDeactivated(Strings.Instance.GetString("privatechannelopen"), systemTypeSpeed, 1);
@@ -124,7 +124,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
                         SaveCommToList(historyCommInstance, true, false, false);
                         MoveCommListDown(Save.Active.commListHistory[i].height);
                     } else if (storyHistory.Step.node.type == StoryNodeType.MetaSecretEnd) {
-                        historyCommInstance = Instantiate(commSystemPrefab[scaleIndex]) as GameObject;
+                        historyCommInstance = Instantiate(commSystemPrefab[scaleIndex]);
                         historyCommInstance.transform.SetParent(commParentTransformOurs, false);
                         CommSystemManager historyCommSystemManager = historyCommInstance.GetComponent<CommSystemManager>();
                         historyCommSystemManager.InitializeDeactivated(Strings.Instance.GetString("privatechannelclose"), systemTypeSpeed, 1);
@@ -134,7 +134,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
                         SaveCommToList(historyCommInstance, true, false, false);
                         MoveCommListDown(Save.Active.commListHistory[i].height);
                     } else if (storyHistory.Step.node.type == StoryNodeType.MetaSample) {
-                        historyCommInstance = Instantiate(commSamplePrefab[scaleIndex]) as GameObject;
+                        historyCommInstance = Instantiate(commSamplePrefab[scaleIndex]);
                         historyCommInstance.transform.SetParent(commParentTransformTheirs, false);
                         CommSystemManager historyCommSystemManager = historyCommInstance.GetComponent<CommSystemManager>();
                         historyCommSystemManager.InitializeDeactivated(Strings.Instance.GetString(174), systemTypeSpeed, 1);

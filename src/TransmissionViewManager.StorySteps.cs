@@ -72,7 +72,7 @@ void UpdateStory()
                     // it is stored in the save so the timer outlives the session.
                     Save.Active.SpawnTimer(StoryTimersBalance.Instance.GetTimerFireTime(storyManager.Step.node.timerType));
 
-                    tempCommInstance = (GameObject)Instantiate(commTimerNoticePrefab);
+                    tempCommInstance = Instantiate(commTimerNoticePrefab);
                     tempCommInstance.transform.SetParent(commParentTransformCenter, false);
                     tempCommInstance.GetComponent<CommTimerNoticeManager>().Initialize(storyManager.Step.GetTimerNoticeTextLocalized(), "OnTimerOptionClick", "OnFastForwardClick", footerBackButton, footerSettingsButton, storyManager.Step.node.timerLengthUnknown);
 
@@ -139,7 +139,7 @@ void UpdateStory()
                     // The system back button is paused while the game over panel is up.
                     SystemBackButtonManager.Pause();
 
-                    tempCommInstance = (GameObject)Instantiate(commGameOverPrefab);
+                    tempCommInstance = Instantiate(commGameOverPrefab);
                     tempCommInstance.transform.SetParent(commParentTransformCenter, false);
                     commGameOverInstance = tempCommInstance;
                     commGameOverManagerInstance = tempCommInstance.GetComponent<CommGameOverManager>();
@@ -175,7 +175,7 @@ void UpdateStory()
                 }
                 else if (storyManager.Step.node.bioType != BioType.NA) //Bio info
                 {
-                    tempCommInstance = (GameObject)Instantiate(commBioPrefab[scaleIndex]);
+                    tempCommInstance = Instantiate(commBioPrefab[scaleIndex]);
                     tempCommInstance.transform.SetParent(commParentTransformTheirs, false);
                     tempCommInstance.GetComponent<CommBioManager>().Initialize(storyManager.Step.GetNpcNameBasedOnNpcType(storyManager.Step.node.npcType), Strings.Instance.GetString(19), (int)storyManager.Step.node.npcType, 0);
 
@@ -241,7 +241,7 @@ void UpdateStory()
                         // otherwise the same bubble would be counted twice.
                         if (null == lastSystemComm)
                         {
-                            tempCommInstance = (GameObject)Instantiate(commSystemPrefab[scaleIndex]);
+                            tempCommInstance = Instantiate(commSystemPrefab[scaleIndex]);
                             tempCommInstance.transform.SetParent(commParentTransformOurs, false);
                         }
                         else
@@ -293,7 +293,7 @@ void UpdateStory()
                         if (null == lastSystemComm)
                         {
                             //Prefab - left
-                            tempCommInstance = (GameObject)Instantiate(commSamplePrefab[scaleIndex]);
+                            tempCommInstance = Instantiate(commSamplePrefab[scaleIndex]);
                             tempCommInstance.transform.SetParent(commParentTransformTheirs, false);
                         }
                         else
@@ -401,7 +401,7 @@ void UpdateStory()
             {
                 if (null == lastSystemComm)
                 {
-                    tempCommInstance = (GameObject)Instantiate(commSystemPrefab[scaleIndex]);
+                    tempCommInstance = Instantiate(commSystemPrefab[scaleIndex]);
                     tempCommInstance.transform.SetParent(commParentTransformOurs, false);
                 }
                 else
@@ -433,7 +433,7 @@ void UpdateStory()
             {
                 if (null == lastSystemComm)
                 {
-                    tempCommInstance = (GameObject)Instantiate(commSystemPrefab[scaleIndex]);
+                    tempCommInstance = Instantiate(commSystemPrefab[scaleIndex]);
                     tempCommInstance.transform.SetParent(commParentTransformOurs, false);
                 }
                 else
@@ -468,7 +468,7 @@ void UpdateStory()
                 Save.Active.AddReceivedSample(storyManager.Step.node.sampleId);
 
                 //Prefab - left
-                tempCommInstance = (GameObject)Instantiate(commSamplePrefab[scaleIndex]);
+                tempCommInstance = Instantiate(commSamplePrefab[scaleIndex]);
                 tempCommInstance.transform.SetParent(commParentTransformTheirs, false);
                 tempCommSampleSystemManager = tempCommInstance.GetComponent<CommSystemManager>();
                 // The last argument, 2, differs from the 0 that system comms pass, and the sample
@@ -596,7 +596,7 @@ void UpdateStory()
             choiceParentHiddenTransform.gameObject.SetActive(true);
 
             GameObject tempChoice = null;
-            tempChoice = (GameObject)Instantiate(choiceTrapezoidRewindPrefab[scaleIndex]);
+            tempChoice = Instantiate(choiceTrapezoidRewindPrefab[scaleIndex]);
             tempChoice.transform.SetParent(choiceParentHiddenTransform, false);
             tempChoice.GetComponent<ChoiceRewindManager>().Initialize("OnRewindClick");
             choiceList.Add(tempChoice);
@@ -615,11 +615,11 @@ void UpdateStory()
             choiceParentHiddenTransform.gameObject.SetActive(true);
 
             GameObject tempChoice = null;
-            tempChoice = (GameObject)Instantiate(choiceTrapezoidFastForwardPrefab[scaleIndex]);
+            tempChoice = Instantiate(choiceTrapezoidFastForwardPrefab[scaleIndex]);
             tempChoice.transform.SetParent(choiceParentHiddenTransform, false);
             tempChoice.GetComponent<ChoiceFastForwardManager>().Initialize("OnFastForwardClick");
             choiceList.Add(tempChoice);
-            tempChoice = (GameObject)Instantiate(choiceSquaredTextPrefab[scaleIndex]);
+            tempChoice = Instantiate(choiceSquaredTextPrefab[scaleIndex]);
             tempChoice.transform.SetParent(choiceParentHiddenTransform, false);
             tempChoice.GetComponent<ChoiceTextManager>().Initialize(storyManager.Step.GetTimerOptionTextLocalized(), "OnTimerOptionClick");
             choiceList.Add(tempChoice);
@@ -662,22 +662,22 @@ void UpdateStory()
                     {
                         if (!useLargeButton)
                         {
-                            tempChoice = (GameObject)Instantiate(choiceTrapezoidTextExecutedPrefab[scaleIndex]);
+                            tempChoice = Instantiate(choiceTrapezoidTextExecutedPrefab[scaleIndex]);
                         }
                         else
                         {
-                            tempChoice = (GameObject)Instantiate(choiceTrapezoidLargeTextExecutedPrefab[scaleIndex]);
+                            tempChoice = Instantiate(choiceTrapezoidLargeTextExecutedPrefab[scaleIndex]);
                         }
                     }
                     else
                     {
                         if (!useLargeButton)
                         {
-                            tempChoice = (GameObject)Instantiate(choiceTrapezoidTextPrefab[scaleIndex]);
+                            tempChoice = Instantiate(choiceTrapezoidTextPrefab[scaleIndex]);
                         }
                         else
                         {
-                            tempChoice = (GameObject)Instantiate(choiceTrapezoidLargeTextPrefab[scaleIndex]);
+                            tempChoice = Instantiate(choiceTrapezoidLargeTextPrefab[scaleIndex]);
                         }
                     }
                 }
@@ -686,11 +686,11 @@ void UpdateStory()
                     //Squared
                     if (executedFound == false && Save.Active.ChoiceExecuted(storyManager.Step.node.id + i))
                     {
-                        tempChoice = (GameObject)Instantiate(choiceSquaredTextExecutedPrefab[scaleIndex]);
+                        tempChoice = Instantiate(choiceSquaredTextExecutedPrefab[scaleIndex]);
                     }
                     else
                     {
-                        tempChoice = (GameObject)Instantiate(choiceSquaredTextPrefab[scaleIndex]);
+                        tempChoice = Instantiate(choiceSquaredTextPrefab[scaleIndex]);
                     }
                 }
 
@@ -734,7 +734,7 @@ void UpdateStory()
             choiceList[0].GetComponent<EventSystemObjectSelectorManual>().Enable();
 
             choiceSide = null;
-            choiceSide = (GameObject)Instantiate(choiceSidePrefab);
+            choiceSide = Instantiate(choiceSidePrefab);
             choiceSide.transform.SetParent(choiceParentTransform, false);
             choiceSide.GetComponent<ChoiceSideManager>().Initialize();
             tempChoiceCg = choiceSide.GetComponent<CanvasGroup>();
@@ -769,7 +769,7 @@ void UpdateStory()
             previousReplyWasComm = true;
             previousReplyWasCommChoice = true;
 
-            tempCommInstance = (GameObject)Instantiate(commChoicePrefab[scaleIndex]);
+            tempCommInstance = Instantiate(commChoicePrefab[scaleIndex]);
             tempCommInstance.transform.SetParent(commParentTransformOurs, false);
             tempCommInstance.GetComponent<CommChoiceManager>().Initialize(storyManager.Step.GetChoiceTextLocalized(storyManager.GetLastChoiceIndex()), 0);
 
@@ -799,7 +799,7 @@ void UpdateStory()
             previousReplyWasComm = true;
             previousReplyWasCommChoice = true;
 
-            tempCommInstance = (GameObject)Instantiate(commChoicePrefab[scaleIndex]);
+            tempCommInstance = Instantiate(commChoicePrefab[scaleIndex]);
             tempCommInstance.transform.SetParent(commParentTransformOurs, false);
             tempCommInstance.GetComponent<CommChoiceManager>().Initialize(storyManager.Step.GetTimerOptionTextLocalized(), 0);
             AudioManager.Instance.PlaySfx("transmission_playercomm_appear");
@@ -872,7 +872,7 @@ void UpdateStory()
             previousReplyWasComm = true;
 
             //Prefab - left
-            tempCommInstance = (GameObject)Instantiate(commNpcPrefab[scaleIndex]);
+            tempCommInstance = Instantiate(commNpcPrefab[scaleIndex]);
             tempCommInstance.transform.SetParent(commParentTransformTheirs, false);
             tempCommInstance.GetComponent<CommNpcManager>().Initialize(storyManager.Step.GetNpcNameLocalized(storyManager.Step.node.npcType), storyManager.Step.GetNpcTextLocalized(true), (int)storyManager.Step.node.npcType, 0);
 
