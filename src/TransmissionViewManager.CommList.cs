@@ -43,15 +43,15 @@ public partial class TransmissionViewManager : MonoBehaviour {
         // Scroll size is measured from the oldest bubble still kept. With more than historySize
         // entries that is the entry historySize places from the end, otherwise the first one.
         if (commListRectTransformExt.Count > BalanceHardcoded.historySize) {
-            rectTransformOfLastComm = commListRectTransformExt[commListRectTransformExt.Count - BalanceHardcoded.historySize];
+            rectTransformOfOldestComm = commListRectTransformExt[commListRectTransformExt.Count - BalanceHardcoded.historySize];
         }
         else {
-            rectTransformOfLastComm = commListRectTransformExt[0];
+            rectTransformOfOldestComm = commListRectTransformExt[0];
         }
 
         // The scroll view is shown only once the oldest kept bubble has been pushed to or above
         // the top edge (y at 0 or more).
-        if (rectTransformOfLastComm.Offset1.y + rectTransformOfLastComm.Initial.y >= 0f) {
+        if (rectTransformOfOldestComm.Offset1.y + rectTransformOfOldestComm.Initial.y >= 0f) {
             scroll.gameObject.SetActive(true);
         }
         else {
@@ -64,7 +64,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
         // Content height is the panel height plus how far the oldest bubble sits above 0 plus the
         // current storyline offset. For example, a height of 1000, an oldest bubble at y = 300 and
         // an offset of 50 give 1350.
-        scrollContentRect.sizeDelta = new Vector2(transmissionWidth, transmissionHeight + rectTransformOfLastComm.Offset1.y + rectTransformOfLastComm.Initial.y + transmissionOffsetOnStorylineEvents);
+        scrollContentRect.sizeDelta = new Vector2(transmissionWidth, transmissionHeight + rectTransformOfOldestComm.Offset1.y + rectTransformOfOldestComm.Initial.y + transmissionOffsetOnStorylineEvents);
     }
 
     /// <summary>

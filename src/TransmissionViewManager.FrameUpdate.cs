@@ -204,10 +204,10 @@ public partial class TransmissionViewManager : MonoBehaviour {
                 panelCanvasGroup.alpha = Mathf.Pow(value01, 2);
                 panelCanvasGroup.interactable = false;
                 panelCanvasGroup.blocksRaycasts = false;
-                preludeCanvasGroupAlpha2 = Mathf.Pow(value01, 3);
+                preludeScrollAlpha = Mathf.Pow(value01, 3);
                 // The continue button fades in as the prelude fades out, and its two alphas always
                 // sum to 1.
-                buttonContinueAlpha1 = 1.0f - preludeCanvasGroupAlpha2;
+                buttonContinueScrollAlpha = 1.0f - preludeScrollAlpha;
                 buttonContinue.gameObject.SetActive(true);
                 buttonContinueDivider.gameObject.SetActive(true);
             } else {
@@ -219,8 +219,8 @@ public partial class TransmissionViewManager : MonoBehaviour {
                 panelCanvasGroup.alpha = 1.0f;
                 panelCanvasGroup.interactable = true;
                 panelCanvasGroup.blocksRaycasts = true;
-                preludeCanvasGroupAlpha2 = 1.0f;
-                buttonContinueAlpha1 = 0.0f;
+                preludeScrollAlpha = 1.0f;
+                buttonContinueScrollAlpha = 0.0f;
             }
 
             if (buttonContinue.gameObject.activeSelf) {
@@ -229,20 +229,20 @@ public partial class TransmissionViewManager : MonoBehaviour {
                     if (buttonContinueBlinkTimerMode == 0) {
                         buttonContinueBlinkTimerMode = 1;
                         buttonContinueBlinkTimer.Reset(0.75f);
-                        buttonContinueAlpha2 = 1.0f;
+                        buttonContinueBlinkAlpha = 1.0f;
                     } else {
                         buttonContinueBlinkTimerMode = 0;
                         buttonContinueBlinkTimer.Reset(0.5f);
-                        buttonContinueAlpha2 = 0.75f;
+                        buttonContinueBlinkAlpha = 0.75f;
                     } 
                 }
                 // The final button alpha is the scroll fade times the blink level, while the
                 // divider follows only the scroll fade.
-                buttonContinue.image.color = new Color(1.0f, 1.0f, 1.0f, buttonContinueAlpha1 * buttonContinueAlpha2);
-                buttonContinueDivider.color = new Color(1.0f, 1.0f, 1.0f, buttonContinueAlpha1);
+                buttonContinue.image.color = new Color(1.0f, 1.0f, 1.0f, buttonContinueScrollAlpha * buttonContinueBlinkAlpha);
+                buttonContinueDivider.color = new Color(1.0f, 1.0f, 1.0f, buttonContinueScrollAlpha);
             }
         } else {
-			preludeCanvasGroupAlpha2 = 1.0f;
+			preludeScrollAlpha = 1.0f;
 		}
 
         if (TransmissionSemaphore.GreenLight()) {
@@ -326,7 +326,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
         UpdateTransmissionOffset();
 
         if (null != preludeCanvasGroup) {
-            preludeCanvasGroup.alpha = preludeCanvasGroupAlpha1 * preludeCanvasGroupAlpha2;
+            preludeCanvasGroup.alpha = preludeFadeAlpha * preludeScrollAlpha;
         }
 
 		if (TransmissionSemaphore.GreenLight() && FeatureSet.CanSkipDialogue() && ControllerRaycastSemaphore.GreenLight()) {
@@ -334,23 +334,23 @@ public partial class TransmissionViewManager : MonoBehaviour {
             // shown.
             if (storyManager.Step.type == StoryStepType.CommPreludeShow || (storyManager.PrevStep != null && storyManager.PrevStep.type == StoryStepType.CommNpcShow)) {
 				if (Save.Active.CanSkipDialogue(storyManager.Step.node.nodeIndex)) {
-	                bool enter = false;
+	                bool skipRequested = false;
 	                if (Input.GetMouseButtonUp(0) || Input.GetMouseButtonUp(1)) {
 						// Taps in the bottom 12% of the screen, by absolute position, do not count
 						// as skips, which keeps that strip for the controls there.
 						if (Utils.MousePositionAbsolute().y > 0.12f) {
-							enter = true;
+							skipRequested = true;
 						}
 	                } else if (Utils.TouchRelease()) {
 						if (Utils.TouchReleasePositionAbsolute().y > 0.12f) {
-							enter = true;
+							skipRequested = true;
 						}
 	                } else if (FeatureSet.SupportsControllersCached() && Input.GetButtonUp("Skip")) {
-						enter = true;
+						skipRequested = true;
 	                }
 	                // A skip needs more than 0.15 left on the step timer's inverse value. The
 	                // timer is then zeroed, and ffCoefficient is set to 0.01.
-	                if (enter && storyManager.Step.timer.GetCurrentValueInverse() > 0.15f) {
+	                if (skipRequested && storyManager.Step.timer.GetCurrentValueInverse() > 0.15f) {
 	                    ffCoefficient = 0.01f;
 	                    storyManager.Step.timer.Reset(0.0f);
 	                    skipDialogue.DOKill();

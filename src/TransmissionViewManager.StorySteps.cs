@@ -37,7 +37,7 @@ void UpdateStory()
             // connecting animation. The second one gates how often text corruption may trigger
             // that animation again.
             nodesWithoutTransmissionIssues++;
-            nodesWithoutTransmissionIssues2--;
+            corruptionIssuesCooldown--;
 
             // The connecting animation is shown only at High or Ultra quality. The counter is not
             // reset in this method.
@@ -229,7 +229,7 @@ void UpdateStory()
 
                         if (null != preludeCanvasGroup)
                         {
-                            DOTween.To(() => { return preludeCanvasGroupAlpha1; }, x => preludeCanvasGroupAlpha1 = x, 1.0f, 0.25f).SetEase(Ease.Linear);
+                            DOTween.To(() => { return preludeFadeAlpha; }, x => preludeFadeAlpha = x, 1.0f, 0.25f).SetEase(Ease.Linear);
                         }
 
                         break;
@@ -269,13 +269,13 @@ void UpdateStory()
 
                         AudioManager.Instance.PlaySfx("transmission_sysmessage_appear");
 
-                        if (storyManager.Step.NpcTextLocalizedHasCorruptionIssues() && nodesWithoutTransmissionIssues2 <= 0)
+                        if (storyManager.Step.NpcTextLocalizedHasCorruptionIssues() && corruptionIssuesCooldown <= 0)
                         {
                             // Setting the counter to 3 means at least three more Birth steps must
                             // pass before corrupted text can start the connecting animation again.
                             // Each Birth decrements the counter, and the check needs it at 0 or
                             // below.
-                            nodesWithoutTransmissionIssues2 = 3;
+                            corruptionIssuesCooldown = 3;
                             if (QualityIndex.Instance.GetIndex() == QualityIndexType.High || QualityIndex.Instance.GetIndex() == QualityIndexType.Ultra)
                             {
                                 StartCoroutine(AnimateConnecting(Utils.RandFloat(0.15f, 0.5f)));
@@ -470,10 +470,10 @@ void UpdateStory()
                 //Prefab - left
                 tempCommInstance = Instantiate(commSamplePrefab[scaleIndex]);
                 tempCommInstance.transform.SetParent(commParentTransformTheirs, false);
-                tempCommSampleSystemManager = tempCommInstance.GetComponent<CommSystemManager>();
+                sampleCommSystemManager = tempCommInstance.GetComponent<CommSystemManager>();
                 // The last argument, 2, differs from the 0 that system comms pass, and the sample
                 // comm's lifetime drives the decode wait.
-                tempCommSampleSystemManager.Initialize(Strings.Instance.GetString(174), systemTypeSpeed, 2);
+                sampleCommSystemManager.Initialize(Strings.Instance.GetString(174), systemTypeSpeed, 2);
 
                 AudioManager.Instance.PlaySfx("transmission_sending_file");
 
@@ -484,7 +484,7 @@ void UpdateStory()
                 AddDiscoveredNode(storyManager.Step.node);
 
                 storyManager.NewStep(StoryStepType.SampleImageDecode);
-                storyManager.Step.timer.Reset(tempCommSampleSystemManager.GetLifeTime());
+                storyManager.Step.timer.Reset(sampleCommSystemManager.GetLifeTime());
 
                 previousReplyWasSystem = true;
             }
@@ -829,10 +829,10 @@ void UpdateStory()
                 // closed, and the step flips back once it is closed again.
                 if (!alarmNotification.activeSelf)
                 {
-                    if (tempCommSampleSystemManager)
+                    if (sampleCommSystemManager)
                     {
-                        tempCommSampleSystemManager.StopBlinkAnimation();
-                        tempCommSampleSystemManager.DesaturateColor();
+                        sampleCommSystemManager.StopBlinkAnimation();
+                        sampleCommSystemManager.DesaturateColor();
                     }
                     SampleImageViewManager.SetSampleImageId(storyManager.Step.node.sampleId);
                     alarmNotification.SetActive(true);
@@ -866,7 +866,7 @@ void UpdateStory()
         {
             if (null != preludeCanvasGroup)
             {
-                DOTween.To(() => { return preludeCanvasGroupAlpha1; }, x => preludeCanvasGroupAlpha1 = x, 0.0f, 0.25f).SetEase(Ease.Linear);
+                DOTween.To(() => { return preludeFadeAlpha; }, x => preludeFadeAlpha = x, 0.0f, 0.25f).SetEase(Ease.Linear);
             }
 
             previousReplyWasComm = true;
@@ -876,9 +876,9 @@ void UpdateStory()
             tempCommInstance.transform.SetParent(commParentTransformTheirs, false);
             tempCommInstance.GetComponent<CommNpcManager>().Initialize(storyManager.Step.GetNpcNameLocalized(storyManager.Step.node.npcType), storyManager.Step.GetNpcTextLocalized(true), (int)storyManager.Step.node.npcType, 0);
 
-            if (storyManager.Step.NpcTextLocalizedHasCorruptionIssues() && nodesWithoutTransmissionIssues2 <= 0)
+            if (storyManager.Step.NpcTextLocalizedHasCorruptionIssues() && corruptionIssuesCooldown <= 0)
             {
-                nodesWithoutTransmissionIssues2 = 3;
+                corruptionIssuesCooldown = 3;
                 if (QualityIndex.Instance.GetIndex() == QualityIndexType.High || QualityIndex.Instance.GetIndex() == QualityIndexType.Ultra)
                 {
                     StartCoroutine(AnimateConnecting(Utils.RandFloat(0.15f, 0.5f)));

@@ -183,7 +183,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
 	Story storyManager = new Story();
 	FastForwardNotification fastForwardNotificationManager;
 	CommSystemManager tempCommSystemManager;
-	CommSystemManager tempCommSampleSystemManager;
+	CommSystemManager sampleCommSystemManager;
 	AlarmProblemManager alarmProblemManager;
 	GameObject tempCommInstance;
 	CommGameOverManager commGameOverManagerInstance;
@@ -222,10 +222,10 @@ public partial class TransmissionViewManager : MonoBehaviour {
 
     private Timer buttonContinueBlinkTimer = Timer.NewTimer();
 	private int buttonContinueBlinkTimerMode = 0;
-	private float preludeCanvasGroupAlpha1 = 0f;
-	private float preludeCanvasGroupAlpha2 = 0f;	
-	private float buttonContinueAlpha1 = 0f;
-	private float buttonContinueAlpha2 = 0f;
+	private float preludeFadeAlpha = 0f;
+	private float preludeScrollAlpha = 0f;	
+	private float buttonContinueScrollAlpha = 0f;
+	private float buttonContinueBlinkAlpha = 0f;
 	
 	const float commSystemHorizontalHideOffset = 512f;
 	const float commMoveTime = 1.0f;
@@ -246,7 +246,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
 	Timer commListMoveDownTimer = Timer.NewTimer();
 
 	int nodesWithoutTransmissionIssues = 0;
-	int nodesWithoutTransmissionIssues2 = 0;
+	int corruptionIssuesCooldown = 0;
 
 	/// <summary>
 	/// When no system messages appear, connection issues are shown every 50 nodes.
@@ -283,7 +283,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
 
 	// used to find which node of the current comms list is selected via scroll view
 	bool commRectTransformListModifiedByScroll = false;
-	RectTransformAnchoredPosExt rectTransformOfLastComm = null;
+	RectTransformAnchoredPosExt rectTransformOfOldestComm = null;
 
 	int curNodeToSync = 0;
 	int scaleIndex = 0;
