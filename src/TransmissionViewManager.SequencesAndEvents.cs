@@ -73,7 +73,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
 		ActivateCommonViewCamera(true);
 		masterEffectInProgress = true;
 
-		yield return new WaitForSeconds (2f);
+		yield return new WaitForSeconds (delayBeforeStartRewindAnimation);
 
 		crosses.Show ();
 
@@ -133,7 +133,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
 
 		// The slide uses the same 5 s as the glitch ramps, but the fade starts after 3 s, so the
 		// last part of the slide happens under the fade.
-		MoveTransmission (-4096f, 5f, Ease.InCubic);
+		MoveTransmission (-amountToMoveTransmissionOnRewind, 5f, Ease.InCubic);
 
 		yield return new WaitForSeconds (3f);
 
@@ -402,13 +402,13 @@ public partial class TransmissionViewManager : MonoBehaviour {
 	/// </summary>
 	void OnDescentViewLeft () {
 		storyManager.NewStep (StoryStepType.StepForward);
-		storyManager.Step.timer.Reset (1f);
+		storyManager.Step.timer.Reset (timingIdleAfterDescentViewLeft);
 		StartCoroutine (AnimatePostDescent ());
 	}
 
 	void OnSampleImageViewLeft () {
 		storyManager.NewStep (StoryStepType.StepForward);
-		storyManager.Step.timer.Reset (1f);
+		storyManager.Step.timer.Reset (timingIdleAfterSampleViewLeft);
 		TransmissionSemaphore.Resume ();
 
 		// Tutorial bit 0 is set when the popup shows, so the archive tutorial appears only once
@@ -424,28 +424,28 @@ public partial class TransmissionViewManager : MonoBehaviour {
 	/// </summary>
 	IEnumerator OnTutorialArchiveShowDelayed () {
 		Timer.PauseAll ("story");
-		yield return new WaitForSeconds (1f);
+		yield return new WaitForSeconds (timingIdleBeforeTutorial);
 		popupTutorialArchive.SetActive (true);
 		Save.Active.SetTutBit (0);
 	}
 
 	IEnumerator OnTutorialSkipDialogueShowDelayed () {
 		Timer.PauseAll ("story");
-		yield return new WaitForSeconds (1f);
+		yield return new WaitForSeconds (timingIdleBeforeTutorial);
 		popupTutorialSkipDialogue.SetActive (true);
 		Save.Active.SetTutBit (3);
 	}
 
 	IEnumerator OnTutorialTimersShowDelayed () {
 		Timer.PauseAll ("story");
-		yield return new WaitForSeconds (1f);
+		yield return new WaitForSeconds (timingIdleBeforeTutorial);
 		popupTutorialTimers.SetActive (true);
 		Save.Active.SetTutBit (1);
 	}
 
 	void OnBaseViewLeft () {
 		storyManager.NewStep (StoryStepType.StepForward);
-		storyManager.Step.timer.Reset (1f);
+		storyManager.Step.timer.Reset (timingIdleAfterBaseViewLeft);
 	}
 
 	void OnAdViewLeft () {
@@ -509,7 +509,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
 	IEnumerator OnTutorialRewindShowDelayed () {
 		Timer.PauseAll ("story");
 
-		yield return new WaitForSeconds (1f);
+		yield return new WaitForSeconds (timingIdleBeforeTutorial);
 		transmissionCenterCanvasGroup.interactable = true;
 		transmissionCenterCanvasGroup.blocksRaycasts = true;
 		commGameOverManagerInstance.GetComponent<EventSystemObjectSelectorManual>().Enable();

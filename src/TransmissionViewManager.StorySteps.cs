@@ -108,7 +108,7 @@ void UpdateStory()
                     }
                     else
                     {
-                        storyManager.Step.timer.Reset(1.0f);
+                        storyManager.Step.timer.Reset(timingChoiceAppearanceAfterTimerShowsUp);
                     }
                 }
                 else if (storyManager.Step.node.gameStatusType != GameStatusType.NA)
@@ -171,7 +171,7 @@ void UpdateStory()
                     SaveCommToList(tempCommInstance, false, false, true);
 
                     storyManager.NewStep(StoryStepType.RewindChoiceShowDelay);
-                    storyManager.Step.timer.Reset(1);
+                    storyManager.Step.timer.Reset(timingChoiceAppearanceAfterGameOverShowsUp);
                 }
                 else if (storyManager.Step.node.bioType != BioType.NA) //Bio info
                 {
@@ -192,7 +192,7 @@ void UpdateStory()
                     StopCoroutineAnimateDeathMood();
                     coroutineAnimateDeathMood = StartCoroutine(AnimateDeathMood());
                     storyManager.NewStep(StoryStepType.StepForward);
-                    storyManager.Step.timer.Reset(4.0f);
+                    storyManager.Step.timer.Reset(timingBioInfoOnScreen);
                 }
                 else //Determine specific comm based on the npc
                 {
@@ -212,11 +212,11 @@ void UpdateStory()
                             // 2 give 40 * 0.1 * 0.5 * 2 = 4 seconds before AdjustCommTiming. Only
                             // the first timingMultiplierCommNpcAtStart.Length comms get the start
                             // multiplier, because the index only grows.
-                            storyManager.Step.timer.Reset(AdjustCommTiming(storyManager.Step.GetNpcTextLocalized().Length * timingMultiplierCommNpc[SaveManager.textSpeedIndex] * 0.5f * timingMultiplierCommNpcAtStart[timingMultiplierAtStartIndex] * ffCoefficient));
+                            storyManager.Step.timer.Reset(AdjustCommTiming(storyManager.Step.GetNpcTextLocalized().Length * timingMultiplierCommNpc[SaveManager.textSpeedIndex] * timingWeightPrelude * timingMultiplierCommNpcAtStart[timingMultiplierAtStartIndex] * ffCoefficient));
                         }
                         else
                         {
-                            storyManager.Step.timer.Reset(AdjustCommTiming(storyManager.Step.GetNpcTextLocalized().Length * timingMultiplierCommNpc[SaveManager.textSpeedIndex] * 0.5f * ffCoefficient));
+                            storyManager.Step.timer.Reset(AdjustCommTiming(storyManager.Step.GetNpcTextLocalized().Length * timingMultiplierCommNpc[SaveManager.textSpeedIndex] * timingWeightPrelude * ffCoefficient));
                         }
                         // The fast-forward coefficient is reset right after use, so a fast-forward
                         // shortens only this one comm's timing.
@@ -329,7 +329,7 @@ void UpdateStory()
             {
 
                 storyManager.NewStep(StoryStepType.AlarmShow);
-                storyManager.Step.timer.Reset(0.5f);
+                storyManager.Step.timer.Reset(timingAlarmOnScreen);
 
                 alarmProblemManager = alarmProblem.GetComponent<AlarmProblemManager>();
                 alarmProblemManager.Initialize(storyManager.Step.GetAlarmTextLocalized());
@@ -381,7 +381,7 @@ void UpdateStory()
             else if (storyManager.Step.node.type == StoryNodeType.MetaDelay)
             {
                 delayAnimation.gameObject.SetActive(true);
-                delayAnimation.DOFade(0.8f, 1);
+                delayAnimation.DOFade(0.8f, timingToFadeInDelayAnimation);
 
                 storyManager.NewStep(StoryStepType.DelayInProgress);
                 // delayAmount is used directly as the timer length, with no text-speed scaling.
@@ -566,7 +566,7 @@ void UpdateStory()
             Save.Active.RemoveTimer();
 
             storyManager.NewStep(StoryStepType.TimerShowAnimationOptional1);
-            storyManager.Step.timer.Reset(1.0f);
+            storyManager.Step.timer.Reset(timingTimerFetchNextNode);
         }
 
         else if (storyManager.Step.type == StoryStepType.TimerShowAnimationOptional2)
@@ -791,7 +791,7 @@ void UpdateStory()
             previousReplyWasForTheirs = true;
 
             storyManager.NewStep(StoryStepType.StepForward);
-            storyManager.Step.timer.Reset(1.0f);
+            storyManager.Step.timer.Reset(timingChoiceCommShowOnScreen);
         }
 
         else if (storyManager.Step.type == StoryStepType.TimerChoiceCommShow)
@@ -816,7 +816,7 @@ void UpdateStory()
             // After the player answers a timer, BirthRepeat re-runs the current node instead of
             // stepping forward.
             storyManager.NewStep(StoryStepType.BirthRepeat);
-            storyManager.Step.timer.Reset(1.0f);
+            storyManager.Step.timer.Reset(timingChoiceCommShowOnScreen);
 
             DestroyChoices();
         }
@@ -914,12 +914,12 @@ void UpdateStory()
                 if (storyManager.TimerSpawned())
                 {
                     storyManager.NewStep(StoryStepType.TimerChoiceShowDelay);
-                    storyManager.Step.timer.Reset(AdjustCommTiming(previousNpcCommLength * timingMultiplierCommNpc[SaveManager.textSpeedIndex] * 0.5f * 0.75f * ffCoefficient));
+                    storyManager.Step.timer.Reset(AdjustCommTiming(previousNpcCommLength * timingMultiplierCommNpc[SaveManager.textSpeedIndex] * timingWeightCommShow * 0.75f * ffCoefficient));
                 }
                 else
                 {
                     storyManager.NewStep(StoryStepType.ChoiceShowDelay);
-                    storyManager.Step.timer.Reset(AdjustCommTiming(previousNpcCommLength * timingMultiplierCommNpc[SaveManager.textSpeedIndex] * 0.5f * 0.75f * ffCoefficient));
+                    storyManager.Step.timer.Reset(AdjustCommTiming(previousNpcCommLength * timingMultiplierCommNpc[SaveManager.textSpeedIndex] * timingWeightCommShow * 0.75f * ffCoefficient));
                 }
             }
             else
@@ -930,11 +930,11 @@ void UpdateStory()
                 {
                     // This uses the same formula as the prelude timing. The start index is not
                     // advanced here; only the prelude branch increments it.
-                    storyManager.Step.timer.Reset(AdjustCommTiming(storyManager.Step.GetNpcTextLocalized().Length * timingMultiplierCommNpc[SaveManager.textSpeedIndex] * 0.5f * timingMultiplierCommNpcAtStart[timingMultiplierAtStartIndex] * ffCoefficient));
+                    storyManager.Step.timer.Reset(AdjustCommTiming(storyManager.Step.GetNpcTextLocalized().Length * timingMultiplierCommNpc[SaveManager.textSpeedIndex] * timingWeightCommShow * timingMultiplierCommNpcAtStart[timingMultiplierAtStartIndex] * ffCoefficient));
                 }
                 else
                 {
-                    storyManager.Step.timer.Reset(AdjustCommTiming(storyManager.Step.GetNpcTextLocalized().Length * timingMultiplierCommNpc[SaveManager.textSpeedIndex] * 0.5f * ffCoefficient));
+                    storyManager.Step.timer.Reset(AdjustCommTiming(storyManager.Step.GetNpcTextLocalized().Length * timingMultiplierCommNpc[SaveManager.textSpeedIndex] * timingWeightCommShow * ffCoefficient));
                 }
 
                 previousNpcCommLength = storyManager.Step.GetNpcTextLocalized().Length;
