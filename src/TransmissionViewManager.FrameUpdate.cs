@@ -86,10 +86,9 @@ public partial class TransmissionViewManager : MonoBehaviour {
                                 case NpcType.System:
                                     historyCommInstance = Instantiate(commSystemPrefab[scaleIndex]);
                                     historyCommInstance.transform.SetParent(commParentTransformOurs, false);
-                                    CommSystemManager historyCommSystemManager = historyCommInstance.GetComponent<CommSystemManager>();
                                     // System comms are created deactivated, so the history text is
                                     // placed without its typing effect.
-                                    historyCommSystemManager.InitializeDeactivated(storyHistory.Step.GetNpcTextLocalized(false), systemTypeSpeed, 1);
+                                    historyCommInstance.GetComponent<CommSystemManager>().InitializeDeactivated(storyHistory.Step.GetNpcTextLocalized(false), systemTypeSpeed, 1);
                                     for (int j = 0; j < 2; j++) {
                                         yield return new WaitForEndOfFrame();
                                     }
@@ -103,8 +102,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
                                 case NpcType.SystemLeft:
                                     historyCommInstance = Instantiate(commSamplePrefab[scaleIndex]);
                                     historyCommInstance.transform.SetParent(commParentTransformTheirs, false);
-                                    historyCommSystemManager = historyCommInstance.GetComponent<CommSystemManager>();
-                                    historyCommSystemManager.InitializeDeactivated(storyHistory.Step.GetNpcTextLocalized(false), systemTypeSpeed, 1);
+                                    historyCommInstance.GetComponent<CommSystemManager>().InitializeDeactivated(storyHistory.Step.GetNpcTextLocalized(false), systemTypeSpeed, 1);
                                     for (int j = 0; j < 2; j++) {
                                         yield return new WaitForEndOfFrame();
                                     }
@@ -116,8 +114,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
                     } else if (storyHistory.Step.node.type == StoryNodeType.MetaSecretStart) {
                         historyCommInstance = Instantiate(commSystemPrefab[scaleIndex]);
                         historyCommInstance.transform.SetParent(commParentTransformOurs, false);
-                        CommSystemManager historyCommSystemManager = historyCommInstance.GetComponent<CommSystemManager>();
-                        historyCommSystemManager.InitializeDeactivated(Strings.Instance.GetString("privatechannelopen"), systemTypeSpeed, 1);
+                        historyCommInstance.GetComponent<CommSystemManager>().InitializeDeactivated(Strings.Instance.GetString("privatechannelopen"), systemTypeSpeed, 1);
                         for (int j = 0; j < 2; j++) {
                             yield return new WaitForEndOfFrame();
                         }
@@ -126,8 +123,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
                     } else if (storyHistory.Step.node.type == StoryNodeType.MetaSecretEnd) {
                         historyCommInstance = Instantiate(commSystemPrefab[scaleIndex]);
                         historyCommInstance.transform.SetParent(commParentTransformOurs, false);
-                        CommSystemManager historyCommSystemManager = historyCommInstance.GetComponent<CommSystemManager>();
-                        historyCommSystemManager.InitializeDeactivated(Strings.Instance.GetString("privatechannelclose"), systemTypeSpeed, 1);
+                        historyCommInstance.GetComponent<CommSystemManager>().InitializeDeactivated(Strings.Instance.GetString("privatechannelclose"), systemTypeSpeed, 1);
                         for (int j = 0; j < 2; j++) {
                             yield return new WaitForEndOfFrame();
                         }
@@ -136,8 +132,7 @@ public partial class TransmissionViewManager : MonoBehaviour {
                     } else if (storyHistory.Step.node.type == StoryNodeType.MetaSample) {
                         historyCommInstance = Instantiate(commSamplePrefab[scaleIndex]);
                         historyCommInstance.transform.SetParent(commParentTransformTheirs, false);
-                        CommSystemManager historyCommSystemManager = historyCommInstance.GetComponent<CommSystemManager>();
-                        historyCommSystemManager.InitializeDeactivated(Strings.Instance.GetString(174), systemTypeSpeed, 1);
+                        historyCommInstance.GetComponent<CommSystemManager>().InitializeDeactivated(Strings.Instance.GetString(174), systemTypeSpeed, 1);
                         for (int j = 0; j < 2; j++) {
                             yield return new WaitForEndOfFrame();
                         }
