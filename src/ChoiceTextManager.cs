@@ -13,7 +13,7 @@ public class ChoiceTextManager : MonoBehaviour {
 	private TextMeshProUGUI text;
 	private LayoutElement layout;
 
-	private int blinkTimer = -1;
+	private int blinksLeft = -1;
 	private int blinkTimerMode;
 	private Sprite pressedSprite;
 	private Sprite normalSprite;
@@ -50,9 +50,9 @@ public class ChoiceTextManager : MonoBehaviour {
 		pressedSprite = button.spriteState.pressedSprite;
 		normalSprite = button.image.sprite;
 
-        this.blinkTimer = _times;
+        this.blinksLeft = _times;
 		this.blinkTimerMode = 0;
-		blinkTimerC.Reset(0.0f);
+		blinkTimer.Reset(0.0f);
 	}
 
 	public void OnClick() {
@@ -66,18 +66,18 @@ public class ChoiceTextManager : MonoBehaviour {
 
 		// Once the count drops below zero the normal sprite is put back every frame, so a blink
 		// never leaves the button showing the pressed look.
-		if (this.blinkTimer < 0) {
+		if (this.blinksLeft < 0) {
             if (null != normalSprite) {
                 button.image.sprite = normalSprite;
             }
 			return;
 		}
 
-        if (blinkTimerC.Fired()) {
-			this.blinkTimer--;
+        if (blinkTimer.Fired()) {
+			this.blinksLeft--;
             if (this.blinkTimerMode == 0) {
                 this.blinkTimerMode = 1;
-                blinkTimerC.Reset(blinkSpeed);
+                blinkTimer.Reset(blinkSpeed);
 
 				button.image.sprite = pressedSprite;
 				AudioManager.Instance.PlaySfx ("transmission_make_choice", true);
@@ -90,7 +90,7 @@ public class ChoiceTextManager : MonoBehaviour {
 				button.spriteState = transition;
             } else {
                 this.blinkTimerMode = 0;
-                blinkTimerC.Reset(blinkSpeed);
+                blinkTimer.Reset(blinkSpeed);
 
 				button.image.sprite = normalSprite;
 				var transition = button.spriteState;
@@ -102,11 +102,11 @@ public class ChoiceTextManager : MonoBehaviour {
         }
 	}
 
-	private Timer blinkTimerC = Timer.NewTimer ();
+	private Timer blinkTimer = Timer.NewTimer ();
 
     private float blinkSpeed = 0.1f;
 
 	void OnDestroy() {
-		Timer.ReleaseTimer (blinkTimerC);
+		Timer.ReleaseTimer (blinkTimer);
 	}
 }

@@ -26,7 +26,7 @@ public class CommSystemManager : MonoBehaviour {
     private int typeCharacterIndex = 0;
 	private int framesToWaitUntilLayoutIgnore;
 
-	private Timer blinkTimerC = Timer.NewTimer ();
+	private Timer blinkTimer = Timer.NewTimer ();
     private Timer typeTimer = Timer.NewTimer();
 	private bool postTypeAnimationVisible = false;
 	private bool showPostTypeAnimationIfAvailable = true;
@@ -81,7 +81,7 @@ public class CommSystemManager : MonoBehaviour {
         typeTimer.Reset((this.typeSpeed + this.idleTypeTime));
 
 		blinkTimerMode = 1;
-		blinkTimerC.Reset (0f);
+		blinkTimer.Reset (0f);
 	}
 
 	public void StopBlinkAnimation() {
@@ -135,14 +135,14 @@ public class CommSystemManager : MonoBehaviour {
         /* Cursor blinking */
         if (blinkTimerMode < 0) {
             this.cursor.color = new Color (1.0f, 1.0f, 1.0f, 0.0f);
-        } else if (blinkTimerC.Fired()) {
+        } else if (blinkTimer.Fired()) {
             if(blinkTimerMode == 0) {
                 blinkTimerMode = 1;
-                blinkTimerC.Reset (blinkSpeed);
+                blinkTimer.Reset (blinkSpeed);
                 this.cursor.color = new Color (1.0f, 1.0f, 1.0f, 1.0f);
             } else {
                 blinkTimerMode = 0;
-                blinkTimerC.Reset (blinkSpeed);
+                blinkTimer.Reset (blinkSpeed);
                 this.cursor.color = new Color (1.0f, 1.0f, 1.0f, 0.0f);
             }
         }
@@ -159,7 +159,7 @@ public class CommSystemManager : MonoBehaviour {
 	/// </summary>
 	void OnDestroy() {
 		this.KillTweens ();
-        Timer.ReleaseTimer (blinkTimerC);
+        Timer.ReleaseTimer (blinkTimer);
         Timer.ReleaseTimer (typeTimer);
     }
 }
