@@ -25,8 +25,7 @@ public class ChoiceFastForwardManager : MonoBehaviour
 		
 		layout = gameObject.GetComponent<LayoutElement>();
 		
-		Button buttonChoicePrev = GetComponent<Button>();
-		buttonChoicePrev.onClick.AddListener(OnClick);
+		GetComponent<Button>().onClick.AddListener(OnClick);
 	}
 	
 	public void OnClick()

@@ -21,8 +21,7 @@ public class ChoiceRewindManager : MonoBehaviour
 		// listener.
 		eventId = _eventId;
 		layout = gameObject.GetComponent<LayoutElement>();		
-		Button buttonChoiceNext = GetComponent<Button>();
-		buttonChoiceNext.onClick.AddListener(OnClick);
+		GetComponent<Button>().onClick.AddListener(OnClick);
 	}
 	
 	public void OnClick()
