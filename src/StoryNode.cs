@@ -97,8 +97,8 @@ public class StoryNode
         choiceText = new string[Language.Instance.GetLanguageCount()][];
         // Only the first two languages get choice arrays; with more languages, the rest stay null
         // and reading their choices would throw.
-        for (int baseIndex = 0; baseIndex < 2; baseIndex++)
-            choiceText[baseIndex] = new string[maxSiblingsCount];
+        for (int languageIndex = 0; languageIndex < 2; languageIndex++)
+            choiceText[languageIndex] = new string[maxSiblingsCount];
         npcType = NpcType.System;
         choiceAvailable = false;
         timerType = TimerType.NA;
@@ -138,8 +138,8 @@ public class StoryNode
 
         InitSampleList(_sampleList.Count);
 
-        for (int flagIndex = 0; flagIndex < _sampleList.Count; flagIndex++)
-            sampleList.Add(_sampleList[flagIndex]);
+        for (int sampleIndex = 0; sampleIndex < _sampleList.Count; sampleIndex++)
+            sampleList.Add(_sampleList[sampleIndex]);
     }
 
     public void InitRewindFlags(int _cachedSize = 1)

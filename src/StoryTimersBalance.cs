@@ -34,14 +34,14 @@ public class StoryTimersBalance
         string timers = IOWrapper.ReadFileStreaming("timers.json");
         
         JObject rootObject = JObject.Parse(timers);
-        string arrayType = "timers";
+        string arrayName = "timers";
         // Entry order in the file must match the TimerType enum order, since lookups index by the
         // enum value.
-        for (int baseIndex=0; baseIndex< rootObject[arrayType].Count; baseIndex++)
+        for (int timerIndex=0; timerIndex< rootObject[arrayName].Count; timerIndex++)
         {
-            fireTimes.Add(rootObject[arrayType][baseIndex]["ftpaid"].AsInt);
+            fireTimes.Add(rootObject[arrayName][timerIndex]["ftpaid"].AsInt);
             
-            realTimeCoefficients.Add(rootObject[arrayType][baseIndex]["rtcpaid"].AsFloat);
+            realTimeCoefficients.Add(rootObject[arrayName][timerIndex]["rtcpaid"].AsFloat);
         }
     }
     
