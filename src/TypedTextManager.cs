@@ -46,7 +46,7 @@ public class TypedTextManager : MonoBehaviour {
 
 	public float GetLifeTime(){
 		// Example: 20 characters at 0.03s give 0.5 + 0.6 + 1.25 = 2.35s.
-		return idleTypeTime + ((float)originalText.Length * typeSpeed) + postTypeIdleTime;
+		return idleTypeTime + (originalText.Length * typeSpeed) + postTypeIdleTime;
 	}
 
 	void ResetAnimation(){
