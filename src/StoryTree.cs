@@ -830,7 +830,7 @@ public class StoryTree
         string[] result = new string[numStrings + 1];
 
         StringBuilder builder = new StringBuilder();
-        bool hasFirstParam = false;
+        bool keepSpaces = false;
         int resultIndex = 0;
 
         for (int i = 0; i < _rawData.Length; i++)
@@ -848,7 +848,7 @@ public class StoryTree
             if (_rawData[i].Equals(';'))
             {
                 result[resultIndex++] = builder.ToString();
-                hasFirstParam = false;
+                keepSpaces = false;
                 builder = new StringBuilder();
 
                 if (StoryNode.StringToStoryNodeType(result[0]) == StoryNodeType.MetaGameOver ||
@@ -860,7 +860,7 @@ public class StoryTree
                     // For these types only field 1, the text, keeps its spaces.
                     if(resultIndex == 1)
                     {
-                        hasFirstParam = true;
+                        keepSpaces = true;
                     }                  
                 }
                 else if (StoryNode.StringToStoryNodeType(result[0]) == StoryNodeType.MetaTimer)
@@ -869,7 +869,7 @@ public class StoryTree
                     // timer type after them does not.
                     if (resultIndex >= 1 && resultIndex <= 3)
                     {
-                        hasFirstParam = true;
+                        keepSpaces = true;
                     }
                 }
 
@@ -878,7 +878,7 @@ public class StoryTree
 
             if (_rawData[i].Equals(' '))
             {
-                if (!hasFirstParam)
+                if (!keepSpaces)
                 {
                     continue;
                 }
