@@ -29,7 +29,7 @@ public class AnimatedBriefingText : MonoBehaviour
 		if (originalTextId.Length == 0)
 		{
 			LocalizationManager lManager = GetComponent<LocalizationManager>();
-			if (!!lManager)
+			if (lManager)
 			{
 				originalText = Strings.Instance.GetString(lManager.stringIndex);
 			}

@@ -221,7 +221,7 @@ public class BaseViewManager : MonoBehaviour
     IEnumerator MasterAlarmEffect()
     {
         masterAlarm.SetActive(false);
-        unknownLifeform.transform.position = unknownLifeformPosition[(int)teamPositionIdentifier]; ;
+        unknownLifeform.transform.position = unknownLifeformPosition[(int)teamPositionIdentifier];
 
         yield return new WaitForSeconds(1.25f);
 

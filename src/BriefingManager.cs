@@ -159,7 +159,7 @@ public class BriefingManager : MonoBehaviour {
 
         CanvasGroup log1CanvasGroup = log1Group.GetComponent<CanvasGroup>();
         DOTween.To(() => { return log1CanvasGroup.alpha; }, x => { log1CanvasGroup.alpha = x; }, 1f, 0.5f).SetEase(Ease.OutQuad);
-        RectTransform log1RectTransform = log1Group.GetComponent<RectTransform>() as RectTransform;
+        RectTransform log1RectTransform = log1Group.GetComponent<RectTransform>();
         // Each log is shifted up by logVerticalOffset and then tweened back down to where it was
         // placed in the layout, overshooting slightly with OutBack.
         log1RectTransform.anchoredPosition += new Vector2(0, logVerticalOffset);
@@ -171,14 +171,14 @@ public class BriefingManager : MonoBehaviour {
 
         CanvasGroup log2CanvasGroup = log2Group.GetComponent<CanvasGroup>();
         DOTween.To(() => { return log2CanvasGroup.alpha; }, x => { log2CanvasGroup.alpha = x; }, 1f, 0.5f).SetEase(Ease.OutQuad);
-        RectTransform log2RectTransform = log2Group.GetComponent<RectTransform>() as RectTransform;
+        RectTransform log2RectTransform = log2Group.GetComponent<RectTransform>();
         log2RectTransform.anchoredPosition += new Vector2(0, logVerticalOffset);
         log2RectTransform.DOAnchorPos(log2RectTransform.anchoredPosition - new Vector2(0, logVerticalOffset), 0.75f, true).SetEase(Ease.OutBack);
         yield return new WaitForSeconds(0.25f);
 
         CanvasGroup log3CanvasGroup = log3Group.GetComponent<CanvasGroup>();
         DOTween.To(() => { return log3CanvasGroup.alpha; }, x => { log3CanvasGroup.alpha = x; }, 1f, 0.5f).SetEase(Ease.OutQuad);
-        RectTransform log3RectTransform = log3Group.GetComponent<RectTransform>() as RectTransform;
+        RectTransform log3RectTransform = log3Group.GetComponent<RectTransform>();
         log3RectTransform.anchoredPosition += new Vector2(0, logVerticalOffset);
         log3RectTransform.DOAnchorPos(log3RectTransform.anchoredPosition - new Vector2(0, logVerticalOffset), 0.75f, true).SetEase(Ease.OutBack);
     }
@@ -205,7 +205,7 @@ public class BriefingManager : MonoBehaviour {
 
         CanvasGroup log1CanvasGroup = log1Group.GetComponent<CanvasGroup>();
         DOTween.To(() => { return log1CanvasGroup.alpha; }, x => { log1CanvasGroup.alpha = x; }, 0f, 0.4f).SetEase(Ease.OutQuad);
-        RectTransform log1RectTransform = log1Group.GetComponent<RectTransform>() as RectTransform;
+        RectTransform log1RectTransform = log1Group.GetComponent<RectTransform>();
         // Logs move up by logVerticalOffset from their resting place as they fade.
         log1RectTransform.DOAnchorPos(log1RectTransform.anchoredPosition + new Vector2(0, logVerticalOffset), 0.75f, true).SetEase(Ease.OutBack);
         yield return new WaitForSeconds(0.25f);
@@ -214,13 +214,13 @@ public class BriefingManager : MonoBehaviour {
         logsImageEffectsSelector.HideAllEffects();
         CanvasGroup log2CanvasGroup = log2Group.GetComponent<CanvasGroup>();
         DOTween.To(() => { return log2CanvasGroup.alpha; }, x => { log2CanvasGroup.alpha = x; }, 0f, 0.4f).SetEase(Ease.OutQuad);
-        RectTransform log2RectTransform = log2Group.GetComponent<RectTransform>() as RectTransform;
+        RectTransform log2RectTransform = log2Group.GetComponent<RectTransform>();
         log2RectTransform.DOAnchorPos(log2RectTransform.anchoredPosition + new Vector2(0, logVerticalOffset), 0.75f, true).SetEase(Ease.OutBack);
         yield return new WaitForSeconds(0.25f);
 
         CanvasGroup log3CanvasGroup = log3Group.GetComponent<CanvasGroup>();
         DOTween.To(() => { return log3CanvasGroup.alpha; }, x => { log3CanvasGroup.alpha = x; }, 0f, 0.4f).SetEase(Ease.OutQuad);
-        RectTransform log3RectTransform = log3Group.GetComponent<RectTransform>() as RectTransform;
+        RectTransform log3RectTransform = log3Group.GetComponent<RectTransform>();
         log3RectTransform.DOAnchorPos(log3RectTransform.anchoredPosition + new Vector2(0, logVerticalOffset), 0.75f, true).SetEase(Ease.OutBack);
         yield return new WaitForSeconds(1f);
 
