@@ -64,9 +64,9 @@ public class ArchiveViewManager : MonoBehaviour
 				string hdfilename = "sampleimage" + imageSamples[0] + "@HD";
 									
 							
-				Sprite temp = Resources.Load<Sprite>(hdfilename);
+				Sprite hdSprite = Resources.Load<Sprite>(hdfilename);
 				
-				if(null== temp)
+				if(null== hdSprite)
 				{
 					hdAssetsAvailable = 0;		//	NO
 					Utils.LogRed("ArchiveViewManager - could not load HD sprite:"+hdfilename);
@@ -242,13 +242,13 @@ public class ArchiveViewManager : MonoBehaviour
 
 	private void UpdateButtons()
 	{		
-		int actualValue = curImage;
-		if (actualValue < 0)
+		int shownImage = curImage;
+		if (shownImage < 0)
         {	// 0-index for armoured images at startup
-			actualValue = 0;
+			shownImage = 0;
 		}
 
-		if (actualValue == 0)
+		if (shownImage == 0)
         {
 			buttonPrev.interactable = false;
 		}
@@ -257,7 +257,7 @@ public class ArchiveViewManager : MonoBehaviour
 			buttonPrev.interactable = true;
 		}
 
-		if (actualValue == imageSamples.Count - 1)
+		if (shownImage == imageSamples.Count - 1)
         {
 			buttonNext.interactable = false;
 		}
@@ -269,7 +269,7 @@ public class ArchiveViewManager : MonoBehaviour
 		UpdateNavigation();
 
 		// Counts down from the newest: with 5 samples index 0 shows "5/5" and index 4 shows "1/5".
-		textCounter.text = (imageSamples.Count - actualValue).ToString() + "/" + imageSamples.Count.ToString();
+		textCounter.text = (imageSamples.Count - shownImage).ToString() + "/" + imageSamples.Count.ToString();
 	}
 		
 	private void UpdateNavigation()

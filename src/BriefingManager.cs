@@ -13,8 +13,8 @@ public class BriefingManager : MonoBehaviour {
     private float logVerticalOffset = 32f;
 
     private bool recordFps = false;
-    private static float _averageFps = 0;
-    private static float _averageFpsFrames = 0;
+    private static float fpsSum = 0;
+    private static float fpsFrameCount = 0;
 
     public GameObject osLevel3UILayer;
     public MailButtonManager mailButton;
@@ -95,11 +95,11 @@ public class BriefingManager : MonoBehaviour {
 
     void OnEnable() {
         recordFps = false;
-        _averageFps = 0f;
+        fpsSum = 0f;
         // Update counts each frame before it divides, so the count starts at 0. The running
         // average then sums every frame since the panel opened. For example, three frames at 60
         // fps give 180 / 3 = 60.
-        _averageFpsFrames = 0;
+        fpsFrameCount = 0;
         SaveManager.averageFps = 0f;
 
         UnityAnalyticsWrapper.LogEvent(EventName.onBoarding.ToString(),
@@ -364,12 +364,12 @@ public class BriefingManager : MonoBehaviour {
             keyImage.color = new Color(1f, 1f, 1f, 1f);
             keyText.gameObject.SetActive(true);
 
-            string tempText = string.Empty;
+            string asterisks = string.Empty;
             for (int j = 0; j < i + 2; j++) {
-                tempText = tempText + "* ";
+                asterisks = asterisks + "* ";
             }
 
-            keyText.SetText(tempText);
+            keyText.SetText(asterisks);
             yield return new WaitForSeconds(0.35f);
 
             keyImage.color = new Color(1f, 1f, 1f, 0.5f);
@@ -462,9 +462,9 @@ public class BriefingManager : MonoBehaviour {
 
     void Update() {
         if (recordFps) {
-            _averageFps += FpsInfo.currentFps;
-            _averageFpsFrames++;
-            SaveManager.averageFps = _averageFps / _averageFpsFrames;
+            fpsSum += FpsInfo.currentFps;
+            fpsFrameCount++;
+            SaveManager.averageFps = fpsSum / fpsFrameCount;
         }
 
         // nextGroup being inactive means the current page has not been handled yet.

@@ -92,7 +92,7 @@ public class PopupRewindManager : MonoBehaviour
 
     // ------------
 
-    private void StopCoroutineEncryptedTextAnimation()
+    private void StopCoroutineRiskTextAnimation()
     {
         if (null != coroutineRiskTextAnimation)
         {
@@ -106,7 +106,7 @@ public class PopupRewindManager : MonoBehaviour
 
     void OnDisable()
     {
-        StopCoroutineEncryptedTextAnimation();
+        StopCoroutineRiskTextAnimation();
 
         // Drops the thumbnail reference so the Resources.Load sprite can be freed by
         // UnloadUnusedAssets.
@@ -146,7 +146,7 @@ public class PopupRewindManager : MonoBehaviour
         blinkTimerMode = 0;
         blinkTimer.Reset(0.5f);
 
-        StopCoroutineEncryptedTextAnimation();
+        StopCoroutineRiskTextAnimation();
         coroutineRiskTextAnimation = StartCoroutine(RiskTextAnimation());
 
         EventManager.Instance.StartListening("OnSystemBackButton", OnSystemBackButton);
@@ -235,20 +235,20 @@ public class PopupRewindManager : MonoBehaviour
         if (QualityIndex.Instance.HDEnabled())
         {
             // The sprite name comes from rewindIndex, not list position, e.g. "rewindthumb4@HD".
-            string rIndex = "rewindthumb" + RewindAdapter.rewindNodes[RewindAdapter.nodeIndex].rewindIndex + "@HD";
-            thumbnailImage.sprite = Resources.Load<Sprite>(rIndex);
+            string thumbnailName = "rewindthumb" + RewindAdapter.rewindNodes[RewindAdapter.nodeIndex].rewindIndex + "@HD";
+            thumbnailImage.sprite = Resources.Load<Sprite>(thumbnailName);
             if (null == thumbnailImage.sprite)
             {
-                Utils.LogRed("PopupRewindManager - could not load HD sprite:" + rIndex, true);
+                Utils.LogRed("PopupRewindManager - could not load HD sprite:" + thumbnailName, true);
             }
         }
         else
         {
-            string rIndex = "rewindthumb" + RewindAdapter.rewindNodes[RewindAdapter.nodeIndex].rewindIndex + "@SD";
-            thumbnailImage.sprite = Resources.Load<Sprite>(rIndex);
+            string thumbnailName = "rewindthumb" + RewindAdapter.rewindNodes[RewindAdapter.nodeIndex].rewindIndex + "@SD";
+            thumbnailImage.sprite = Resources.Load<Sprite>(thumbnailName);
             if (null == thumbnailImage.sprite)
             {
-                Utils.LogRed("PopupRewindManager - could not load SD sprite:" + rIndex, true);
+                Utils.LogRed("PopupRewindManager - could not load SD sprite:" + thumbnailName, true);
             }
         }
 

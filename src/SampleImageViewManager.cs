@@ -49,8 +49,8 @@ public class SampleImageViewManager : MonoBehaviour
       if(hdAssetsAvailable<0)
       {
         string resourceName                 = "sampleimage"+sampleImageId+"@HD";
-        Sprite spriteRequest                = Resources.Load<Sprite>(resourceName);
-        if(null==spriteRequest)
+        Sprite hdSprite                     = Resources.Load<Sprite>(resourceName);
+        if(null==hdSprite)
         {
           hdAssetsAvailable                 = 0;
           Utils.LogRed("SampleImageViewManager - could not load HD sprite:"+resourceName);  
@@ -151,11 +151,11 @@ public class SampleImageViewManager : MonoBehaviour
     fader.SetFadeOutDuration(0.5f);
     fader.FadeOut();
                
-    int id                                              = Save.Active.GetReceivedSampleCount();
+    int receivedSampleCount                             = Save.Active.GetReceivedSampleCount();
     string info;
     // Counts below 10 get a leading zero, so 7 gives "07.pix" and 12 gives "12.pix". The byte
     // count is random and only for display.
-    if(id<10)
+    if(receivedSampleCount<10)
     {
       info                                              = Strings.Instance.GetString("imagepath") 
                                                         + "0" 
