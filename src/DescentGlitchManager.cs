@@ -11,8 +11,8 @@ public class DescentGlitchManager : MonoBehaviour {
     private ImageEffectsSelector imageEffects;
 
     /// <summary>
-    /// fadeInTime and both glitch delays are not used; the fade-in tween itself is hard-coded to
-    /// 0.5 s.
+    /// fadeInTime is the length of each fade-in tween and fadeOutTime of each fade-out; both glitch
+    /// delays are not used.
     /// </summary>
     const float fadeInTime = 0.5f;
     const float fadeOutTime = 1.0f;
@@ -69,23 +69,23 @@ public class DescentGlitchManager : MonoBehaviour {
 		// a fade-out is still running.
 		imageEffects.GetVideoGlitchSpectrumOffsetEffect().strength = 0f;
 		DOTween.To(() => { return imageEffects.GetVideoGlitchSpectrumOffsetEffect().strength; }, 
-			x => { imageEffects.GetVideoGlitchSpectrumOffsetEffect().strength = x; }, 0.5f * _amountGlitchSM3, 0.5f).SetEase(Ease.InQuad);
+			x => { imageEffects.GetVideoGlitchSpectrumOffsetEffect().strength = x; }, 0.5f * _amountGlitchSM3, fadeInTime).SetEase(Ease.InQuad);
 
 		imageEffects.GetBloomOptimizedEffect().intensity = 0f;
 		DOTween.To(() => { return imageEffects.GetBloomOptimizedEffect().intensity; }, 
-			x => { imageEffects.GetBloomOptimizedEffect().intensity = x; }, 1f * _amount, 0.5f).SetEase(Ease.InQuad);
+			x => { imageEffects.GetBloomOptimizedEffect().intensity = x; }, 1f * _amount, fadeInTime).SetEase(Ease.InQuad);
 
         imageEffects.GetAnalogGlitch20Effect()._scanLineJitter = 0f;
 		DOTween.To(() => { return imageEffects.GetAnalogGlitch20Effect()._scanLineJitter; }, 
-			x => { imageEffects.GetAnalogGlitch20Effect()._scanLineJitter = x; }, 0.7f * _amounGlitchSM2, 0.5f).SetEase(Ease.InQuad);
+			x => { imageEffects.GetAnalogGlitch20Effect()._scanLineJitter = x; }, 0.7f * _amounGlitchSM2, fadeInTime).SetEase(Ease.InQuad);
 
 		imageEffects.GetAnalogGlitch20Effect()._colorDrift = 0f;
 		DOTween.To(() => { return imageEffects.GetAnalogGlitch20Effect()._colorDrift; }, 
-			x => { imageEffects.GetAnalogGlitch20Effect()._colorDrift = x; }, 0.2f * _amounGlitchSM2, 0.5f).SetEase(Ease.InQuad);
+			x => { imageEffects.GetAnalogGlitch20Effect()._colorDrift = x; }, 0.2f * _amounGlitchSM2, fadeInTime).SetEase(Ease.InQuad);
 
         imageEffects.GetAnalogGlitch20Effect()._horizontalShake = 0f;
 		DOTween.To(() => { return imageEffects.GetAnalogGlitch20Effect()._horizontalShake; }, 
-			x => { imageEffects.GetAnalogGlitch20Effect()._horizontalShake = x; }, 0.1f * _amounGlitchSM2, 0.5f).SetEase(Ease.InQuad);
+			x => { imageEffects.GetAnalogGlitch20Effect()._horizontalShake = x; }, 0.1f * _amounGlitchSM2, fadeInTime).SetEase(Ease.InQuad);
 	}
 
 	/// <summary>
@@ -93,19 +93,19 @@ public class DescentGlitchManager : MonoBehaviour {
 	/// </summary>
 	void FadeOutGlitches() {		
 		DOTween.To(() => { return imageEffects.GetVideoGlitchSpectrumOffsetEffect().strength; }, 
-			x => { imageEffects.GetVideoGlitchSpectrumOffsetEffect().strength = x; }, 0f, 1f).SetEase(Ease.InQuad);
+			x => { imageEffects.GetVideoGlitchSpectrumOffsetEffect().strength = x; }, 0f, fadeOutTime).SetEase(Ease.InQuad);
 		
 		DOTween.To(() => { return imageEffects.GetBloomOptimizedEffect().intensity; }, 
-			x => { imageEffects.GetBloomOptimizedEffect().intensity = x; }, 0f, 1f).SetEase(Ease.InQuad);
+			x => { imageEffects.GetBloomOptimizedEffect().intensity = x; }, 0f, fadeOutTime).SetEase(Ease.InQuad);
 		
 		DOTween.To(() => { return imageEffects.GetAnalogGlitch20Effect()._scanLineJitter; }, 
-			x => { imageEffects.GetAnalogGlitch20Effect()._scanLineJitter = x; }, 0f, 1f).SetEase(Ease.InQuad);
+			x => { imageEffects.GetAnalogGlitch20Effect()._scanLineJitter = x; }, 0f, fadeOutTime).SetEase(Ease.InQuad);
 
 		DOTween.To(() => { return imageEffects.GetAnalogGlitch20Effect()._colorDrift; }, 
-			x => { imageEffects.GetAnalogGlitch20Effect()._colorDrift = x; }, 0f, 1f).SetEase(Ease.InQuad);
+			x => { imageEffects.GetAnalogGlitch20Effect()._colorDrift = x; }, 0f, fadeOutTime).SetEase(Ease.InQuad);
 
 		DOTween.To(() => { return imageEffects.GetAnalogGlitch20Effect()._horizontalShake; }, 
-			x => { imageEffects.GetAnalogGlitch20Effect()._horizontalShake = x; }, 0f, 1f).SetEase(Ease.InQuad);
+			x => { imageEffects.GetAnalogGlitch20Effect()._horizontalShake = x; }, 0f, fadeOutTime).SetEase(Ease.InQuad);
 
     }
 

@@ -82,7 +82,7 @@ public class DescentViewManager : MonoBehaviour {
 
 	IEnumerator FaderEffect() {
 		// The fade starts 0.5 s before the 20 s view ends, so the screen is covered at the switch.
-		yield return new WaitForSeconds(20.0f - 0.5f);
+		yield return new WaitForSeconds(viewLifeTime - 0.5f);
 
 		fader.FadeIn();
 	}

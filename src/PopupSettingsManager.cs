@@ -189,7 +189,7 @@ public class PopupSettingsManager : MonoBehaviour
 	private void UpdateCensoringName ()
 	{
 		// Only a value of 1 counts as on; every other value shows the off text.
-		if ( SaveManager.Instance.censoring == 1 )
+		if ( SaveManager.Instance.censoring == (int)CensoringType.CENSOR_ON )
 		{
 			censoringText.SetText( Strings.Instance.GetString( "censoringon" ) );
 		}
@@ -253,13 +253,13 @@ public class PopupSettingsManager : MonoBehaviour
 
 	public void OnCensoringModeChange ()
 	{
-		if ( SaveManager.Instance.censoring == 0 )
+		if ( SaveManager.Instance.censoring == (int)CensoringType.CENSOR_OFF )
 		{
-			SaveManager.Instance.censoring = 1;
+			SaveManager.Instance.censoring = (int)CensoringType.CENSOR_ON;
 		}
 		else
 		{
-			SaveManager.Instance.censoring = 0;
+			SaveManager.Instance.censoring = (int)CensoringType.CENSOR_OFF;
 		}
 
 		UpdateCensoringName ();
