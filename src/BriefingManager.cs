@@ -13,8 +13,8 @@ public class BriefingManager : MonoBehaviour {
     private float logVerticalOffset = 32f;
 
     private bool recordFps = false;
-    private static float _averageFps = 0;
-    private static float _averageFpsFrames = 0;
+    private static float fpsSum = 0;
+    private static float fpsFrameCount = 0;
 
     public GameObject osLevel3UILayer;
     public MailButtonManager mailButton;
@@ -95,11 +95,11 @@ public class BriefingManager : MonoBehaviour {
 
     void OnEnable() {
         recordFps = false;
-        _averageFps = 0f;
+        fpsSum = 0f;
         // Update counts each frame before it divides, so the count starts at 0. The running
         // average then sums every frame since the panel opened. For example, three frames at 60
         // fps give 180 / 3 = 60.
-        _averageFpsFrames = 0;
+        fpsFrameCount = 0;
         SaveManager.averageFps = 0f;
 
         UnityAnalyticsWrapper.LogEvent(EventName.onBoarding.ToString(),
@@ -159,7 +159,7 @@ public class BriefingManager : MonoBehaviour {
 
         CanvasGroup log1CanvasGroup = log1Group.GetComponent<CanvasGroup>();
         DOTween.To(() => { return log1CanvasGroup.alpha; }, x => { log1CanvasGroup.alpha = x; }, 1f, 0.5f).SetEase(Ease.OutQuad);
-        RectTransform log1RectTransform = log1Group.GetComponent<RectTransform>() as RectTransform;
+        RectTransform log1RectTransform = log1Group.GetComponent<RectTransform>();
         // Each log is shifted up by logVerticalOffset and then tweened back down to where it was
         // placed in the layout, overshooting slightly with OutBack.
         log1RectTransform.anchoredPosition += new Vector2(0, logVerticalOffset);
@@ -171,14 +171,14 @@ public class BriefingManager : MonoBehaviour {
 
         CanvasGroup log2CanvasGroup = log2Group.GetComponent<CanvasGroup>();
         DOTween.To(() => { return log2CanvasGroup.alpha; }, x => { log2CanvasGroup.alpha = x; }, 1f, 0.5f).SetEase(Ease.OutQuad);
-        RectTransform log2RectTransform = log2Group.GetComponent<RectTransform>() as RectTransform;
+        RectTransform log2RectTransform = log2Group.GetComponent<RectTransform>();
         log2RectTransform.anchoredPosition += new Vector2(0, logVerticalOffset);
         log2RectTransform.DOAnchorPos(log2RectTransform.anchoredPosition - new Vector2(0, logVerticalOffset), 0.75f, true).SetEase(Ease.OutBack);
         yield return new WaitForSeconds(0.25f);
 
         CanvasGroup log3CanvasGroup = log3Group.GetComponent<CanvasGroup>();
         DOTween.To(() => { return log3CanvasGroup.alpha; }, x => { log3CanvasGroup.alpha = x; }, 1f, 0.5f).SetEase(Ease.OutQuad);
-        RectTransform log3RectTransform = log3Group.GetComponent<RectTransform>() as RectTransform;
+        RectTransform log3RectTransform = log3Group.GetComponent<RectTransform>();
         log3RectTransform.anchoredPosition += new Vector2(0, logVerticalOffset);
         log3RectTransform.DOAnchorPos(log3RectTransform.anchoredPosition - new Vector2(0, logVerticalOffset), 0.75f, true).SetEase(Ease.OutBack);
     }
@@ -205,7 +205,7 @@ public class BriefingManager : MonoBehaviour {
 
         CanvasGroup log1CanvasGroup = log1Group.GetComponent<CanvasGroup>();
         DOTween.To(() => { return log1CanvasGroup.alpha; }, x => { log1CanvasGroup.alpha = x; }, 0f, 0.4f).SetEase(Ease.OutQuad);
-        RectTransform log1RectTransform = log1Group.GetComponent<RectTransform>() as RectTransform;
+        RectTransform log1RectTransform = log1Group.GetComponent<RectTransform>();
         // Logs move up by logVerticalOffset from their resting place as they fade.
         log1RectTransform.DOAnchorPos(log1RectTransform.anchoredPosition + new Vector2(0, logVerticalOffset), 0.75f, true).SetEase(Ease.OutBack);
         yield return new WaitForSeconds(0.25f);
@@ -214,13 +214,13 @@ public class BriefingManager : MonoBehaviour {
         logsImageEffectsSelector.HideAllEffects();
         CanvasGroup log2CanvasGroup = log2Group.GetComponent<CanvasGroup>();
         DOTween.To(() => { return log2CanvasGroup.alpha; }, x => { log2CanvasGroup.alpha = x; }, 0f, 0.4f).SetEase(Ease.OutQuad);
-        RectTransform log2RectTransform = log2Group.GetComponent<RectTransform>() as RectTransform;
+        RectTransform log2RectTransform = log2Group.GetComponent<RectTransform>();
         log2RectTransform.DOAnchorPos(log2RectTransform.anchoredPosition + new Vector2(0, logVerticalOffset), 0.75f, true).SetEase(Ease.OutBack);
         yield return new WaitForSeconds(0.25f);
 
         CanvasGroup log3CanvasGroup = log3Group.GetComponent<CanvasGroup>();
         DOTween.To(() => { return log3CanvasGroup.alpha; }, x => { log3CanvasGroup.alpha = x; }, 0f, 0.4f).SetEase(Ease.OutQuad);
-        RectTransform log3RectTransform = log3Group.GetComponent<RectTransform>() as RectTransform;
+        RectTransform log3RectTransform = log3Group.GetComponent<RectTransform>();
         log3RectTransform.DOAnchorPos(log3RectTransform.anchoredPosition + new Vector2(0, logVerticalOffset), 0.75f, true).SetEase(Ease.OutBack);
         yield return new WaitForSeconds(1f);
 
@@ -364,12 +364,12 @@ public class BriefingManager : MonoBehaviour {
             keyImage.color = new Color(1f, 1f, 1f, 1f);
             keyText.gameObject.SetActive(true);
 
-            string tempText = string.Empty;
+            string asterisks = string.Empty;
             for (int j = 0; j < i + 2; j++) {
-                tempText = tempText + "* ";
+                asterisks = asterisks + "* ";
             }
 
-            keyText.SetText(tempText);
+            keyText.SetText(asterisks);
             yield return new WaitForSeconds(0.35f);
 
             keyImage.color = new Color(1f, 1f, 1f, 0.5f);
@@ -462,9 +462,9 @@ public class BriefingManager : MonoBehaviour {
 
     void Update() {
         if (recordFps) {
-            _averageFps += FpsInfo.currentFps;
-            _averageFpsFrames++;
-            SaveManager.averageFps = _averageFps / _averageFpsFrames;
+            fpsSum += FpsInfo.currentFps;
+            fpsFrameCount++;
+            SaveManager.averageFps = fpsSum / fpsFrameCount;
         }
 
         // nextGroup being inactive means the current page has not been handled yet.
