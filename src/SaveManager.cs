@@ -244,35 +244,35 @@ public class SaveManager
 		// default.
 		if (IOWrapper.FileExistsPersistent(savesFileName))
 		{
-			string rules = IOWrapper.ReadFilePersistent(savesFileName);
+			string json = IOWrapper.ReadFilePersistent(savesFileName);
 			// Main file must load first so slots carry base data before history, nodes and choices
 			// are layered on.
-			FromJSONObject((App42_SimpleJSON.JSONClass) App42_SimpleJSON.JSON.Parse(rules));
+			FromJSONObject((App42_SimpleJSON.JSONClass) App42_SimpleJSON.JSON.Parse(json));
 
 			if (IOWrapper.FileExistsPersistent(historyFileName))
 			{
-				rules = IOWrapper.ReadFilePersistent(historyFileName);
-				FromJSONObjectHistory((App42_SimpleJSON.JSONClass) App42_SimpleJSON.JSON.Parse(rules));
+				json = IOWrapper.ReadFilePersistent(historyFileName);
+				FromJSONObjectHistory((App42_SimpleJSON.JSONClass) App42_SimpleJSON.JSON.Parse(json));
 			}
 
 			// Gated the same way as in Save, so a file from a build with the feature on is ignored
 			// when it is off.
 			if (FeatureSet.FullHistoryAvailable() && IOWrapper.FileExistsPersistent(historyFullFileName))
 			{
-				rules = IOWrapper.ReadFilePersistent(historyFullFileName);
-				FromJSONObjectHistoryFull((App42_SimpleJSON.JSONClass) App42_SimpleJSON.JSON.Parse(rules));
+				json = IOWrapper.ReadFilePersistent(historyFullFileName);
+				FromJSONObjectHistoryFull((App42_SimpleJSON.JSONClass) App42_SimpleJSON.JSON.Parse(json));
 			}
 
 			if (FeatureSet.CanSkipDialogue() && IOWrapper.FileExistsPersistent(discoveredNodesFileName))
 			{
-				rules = IOWrapper.ReadFilePersistent(discoveredNodesFileName);
-				FromJSONObjectDiscoveredNodes((App42_SimpleJSON.JSONClass) App42_SimpleJSON.JSON.Parse(rules));
+				json = IOWrapper.ReadFilePersistent(discoveredNodesFileName);
+				FromJSONObjectDiscoveredNodes((App42_SimpleJSON.JSONClass) App42_SimpleJSON.JSON.Parse(json));
 			}
 
 			if (IOWrapper.FileExistsPersistent(choicesFileName))
 			{
-				rules = IOWrapper.ReadFilePersistent(choicesFileName);
-				FromJSONObjectChoices((App42_SimpleJSON.JSONClass) App42_SimpleJSON.JSON.Parse(rules));
+				json = IOWrapper.ReadFilePersistent(choicesFileName);
+				FromJSONObjectChoices((App42_SimpleJSON.JSONClass) App42_SimpleJSON.JSON.Parse(json));
 			}
 		}
 	}
