@@ -72,11 +72,11 @@ public class Save
 
 	public void SetTutBit (int _index)
 	{
-		var tmp = new StringBuilder (tutBits);
+		var bits = new StringBuilder (tutBits);
 		// _index must lie between 0 and the length of tutBits, which is eight characters unless a
 		// loaded save supplies another string; outside that range it throws.
-		tmp [_index] = '1';
-		tutBits = tmp.ToString ();
+		bits [_index] = '1';
+		tutBits = bits.ToString ();
 	}
 
     public bool IsTutBitSet(int _index)
@@ -187,11 +187,11 @@ public class Save
 
 
 		if (_jsonObj ["discoveredNodes"] != null) {
-			var historyList = _jsonObj ["discoveredNodes"].AsArray;
-			for (int i = 0; i < historyList.Count; i++) {
+			var discoveredList = _jsonObj ["discoveredNodes"].AsArray;
+			for (int i = 0; i < discoveredList.Count; i++) {
 				// Each stored value is used directly as an index, so it must lie between 0 and
 				// maxNodeCount or the assignment throws.
-				discoveredNodes [historyList [i].AsInt] = true;
+				discoveredNodes [discoveredList [i].AsInt] = true;
 			}
 
 		}
@@ -216,17 +216,17 @@ public class Save
 	public JSONClass ToJSONObjectHistoryDiscoveredNodes ()
 	{
 		var _jsonObj = new JSONClass ();
-		var historyList = new JArray ();
+		var discoveredList = new JArray ();
 		if (discoveredNodes != null) {
 			for (int i = 0; i < discoveredNodes.Length; i++) {
 				if (discoveredNodes [i]) {
-					historyList.Add (i.ToString());
+					discoveredList.Add (i.ToString());
 				}
 
 			}
 		}
 
-		_jsonObj ["discoveredNodes"] = historyList;
+		_jsonObj ["discoveredNodes"] = discoveredList;
 
 		return _jsonObj;
 	}
@@ -533,11 +533,11 @@ public class Save
 
 	public List<int> GetReceivedSamplesList ()
 	{
-		var l = new List<int> ();
+		var sampleIds = new List<int> ();
 		for (int i = 0; i < imageSampleList.Count; i++) {
-			l.Add (imageSampleList [i].AsInt);
+			sampleIds.Add (imageSampleList [i].AsInt);
 		}
-		return l;
+		return sampleIds;
 	}
 
 	/// <summary>
