@@ -97,35 +97,35 @@ public class WindowModeManager : MonoBehaviour
 	Resolution PickOptimalWindowedResolution(Resolution _optimalFullscreenResolution)
 	{
 		// Pass 1: windowedModeResolutionCoef = windowedModeResolutionCoefPass1
-		float awesomeResolution = _optimalFullscreenResolution.width * _optimalFullscreenResolution.height * windowedModeResolutionCoefPass1;
+		float maxPixelCount = _optimalFullscreenResolution.width * _optimalFullscreenResolution.height * windowedModeResolutionCoefPass1;
 		// Scans from the end of Screen.resolutions and returns the first match. For a 1920x1080
 		// target, pass 1 allows up to 1,244,160 pixels, so 1280x720 (921,600) qualifies and
 		// 1600x900 (1,440,000) does not.
 		Resolution[] resolutions = Screen.resolutions;
 		for (int i = resolutions.Length - 1; i >= 0; i--)
 		{
-			float workingResolution = resolutions[i].width * resolutions[i].height;
-			if (workingResolution <= awesomeResolution && AspectRatioSimilar(_optimalFullscreenResolution, resolutions[i]))
+			float pixelCount = resolutions[i].width * resolutions[i].height;
+			if (pixelCount <= maxPixelCount && AspectRatioSimilar(_optimalFullscreenResolution, resolutions[i]))
 				return resolutions[i];
 		}
 
 		// Pass 2: windowedModeResolutionCoef = windowedModeResolutionCoefPass2
-		awesomeResolution = _optimalFullscreenResolution.width * _optimalFullscreenResolution.height * windowedModeResolutionCoefPass2;
+		maxPixelCount = _optimalFullscreenResolution.width * _optimalFullscreenResolution.height * windowedModeResolutionCoefPass2;
 		for (int i = resolutions.Length - 1; i >= 0; i--)
 		{
-			float workingResolution = resolutions[i].width * resolutions[i].height;
-			if (workingResolution <= awesomeResolution && AspectRatioSimilar(_optimalFullscreenResolution, resolutions[i]))
+			float pixelCount = resolutions[i].width * resolutions[i].height;
+			if (pixelCount <= maxPixelCount && AspectRatioSimilar(_optimalFullscreenResolution, resolutions[i]))
 				return resolutions[i];
 		}
 
         // Pass 3: windowedModeResolutionCoef = windowedModeResolutionCoefPass3
-        awesomeResolution = _optimalFullscreenResolution.width * _optimalFullscreenResolution.height * windowedModeResolutionCoefPass3;
+        maxPixelCount = _optimalFullscreenResolution.width * _optimalFullscreenResolution.height * windowedModeResolutionCoefPass3;
         // In pass 3 the area cap equals the target, so the target itself qualifies if it is listed
         // with a similar ratio.
         for (int i = resolutions.Length - 1; i >= 0; i--)
         {
-            float workingResolution = resolutions[i].width * resolutions[i].height;
-            if (workingResolution <= awesomeResolution && AspectRatioSimilar(_optimalFullscreenResolution, resolutions[i]))
+            float pixelCount = resolutions[i].width * resolutions[i].height;
+            if (pixelCount <= maxPixelCount && AspectRatioSimilar(_optimalFullscreenResolution, resolutions[i]))
                 return resolutions[i];
         }
 
