@@ -54,18 +54,18 @@ public class LocalizationManager : MonoBehaviour
         // nothing.
         if (Language.Instance.GetLanguage() != languageIndex)
         {
-            int tmpStringIndex = stringIndex;
+            int shownStringIndex = stringIndex;
 
             // When controllers are supported, a non-negative alternate index replaces stringIndex.
             if(FeatureSet.SupportsControllersCached() && stringIndexFeatureSetControllerSupport >= 0)
             {
-                tmpStringIndex = stringIndexFeatureSetControllerSupport;
+                shownStringIndex = stringIndexFeatureSetControllerSupport;
             }
 
             if (null != textComponent)
             {
                 languageIndex = Language.Instance.GetLanguage();
-                textComponent.text = Strings.Instance.GetString(tmpStringIndex);
+                textComponent.text = Strings.Instance.GetString(shownStringIndex);
             }
             
             else if (textMeshProComponents != null)
@@ -73,7 +73,7 @@ public class LocalizationManager : MonoBehaviour
                 languageIndex = Language.Instance.GetLanguage();
                 for(int i = 0; i < textMeshProComponents.Length; i++)
                 {
-                    textMeshProComponents[i].SetText(Strings.Instance.GetString(tmpStringIndex));
+                    textMeshProComponents[i].SetText(Strings.Instance.GetString(shownStringIndex));
                 }
             }
         }
