@@ -10,7 +10,7 @@ public class SaveTrigger : MonoBehaviour
     {
 	    // A zero index, the Low setting or under 512 MB of RAM shrinks the kept history to 16
 	    // entries.
-	    if ((int)QualityIndex.Instance.GetIndex() == 0 ||
+	    if (QualityIndex.Instance.GetIndex() == QualityIndexType.Minimal ||
 	        (QualityIndex.Instance.GetIndex() == QualityIndexType.Low) ||
 	         UnityEngine.SystemInfo.systemMemorySize < 512
 	    )
