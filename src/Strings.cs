@@ -36,8 +36,7 @@ public class Strings
         strings = new List<string>[Language.Instance.GetLanguageCount()];
         stringsIds = new List<string>();
 
-        string text = IOWrapper.ReadFileStreaming("strings.json");
-        JObject datas = JObject.Parse(text);
+        JObject datas = JObject.Parse(IOWrapper.ReadFileStreaming("strings.json"));
 
         for (int i = 0; i < (int)LanguageType.ENUM_COUNT; i++)
         {

@@ -92,8 +92,7 @@ public class Utils
         // example, 1080x1920 at 440 dpi gives 2.45 x 4.36 inches, a diagonal of about 5.0 inches.
         float screenWidthInInches = (Screen.width / Screen.dpi);
         float screenHeightInInches = (Screen.height / Screen.dpi);
-        float screenDiagonalInInches = Mathf.Sqrt(Mathf.Pow(screenWidthInInches, 2) + Mathf.Pow(screenHeightInInches, 2));
-        return screenDiagonalInInches;
+        return Mathf.Sqrt(Mathf.Pow(screenWidthInInches, 2) + Mathf.Pow(screenHeightInInches, 2));
     }
 
     /// <summary>
