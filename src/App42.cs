@@ -229,9 +229,8 @@ public class App42 : MonoBehaviour
 
 	public bool IsBusy()
 	{
-        bool aaa = true;
 		// Equal to customCodeSemaphore.
-		return ( aaa == customCodeSemaphore);
+		return ( true == customCodeSemaphore);
 	}
 
 	//
