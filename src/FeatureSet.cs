@@ -316,12 +316,12 @@ public class FeatureSet
 		{
 			if(0 < Input.GetJoystickNames().Length)
 			{
-				string[] pController = Input.GetJoystickNames();
-				for(int i=0;i<pController.Length;i++)
+				string[] joystickNames = Input.GetJoystickNames();
+				for(int i=0;i<joystickNames.Length;i++)
 				{
 					// Empty joystick names are skipped. Only a non-empty name counts as a
 					// connected controller.
-					if(0 < pController[i].Length)
+					if(0 < joystickNames[i].Length)
 					{
 						controllerSupportCached = 1;
 						break;
