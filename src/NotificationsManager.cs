@@ -101,36 +101,36 @@ public class NotificationsManager : MonoBehaviour
         // Arguments are evaluated left to right, so each reminder's name and text share one index.
         // The post-increment then moves the next reminder to the following pair, and the modulo
         // wraps it over the three-entry arrays.
-        int testId = Utils.RandInt(0, 2);
+        int genericId = Utils.RandInt(0, 2);
 
         NotificationsWrapper.ScheduleNotification(OptimizeShowTime(genericNotificationTimings[0]),
-                                                  Strings.Instance.GetString(npcNamesIds[testId % npcNamesIds.Length]),
-                                                  Strings.Instance.GetString(genericNotificationsIds[testId++ % genericNotificationsIds.Length]),
+                                                  Strings.Instance.GetString(npcNamesIds[genericId % npcNamesIds.Length]),
+                                                  Strings.Instance.GetString(genericNotificationsIds[genericId++ % genericNotificationsIds.Length]),
                                                   NotificationId.Retention1);
 
         NotificationsWrapper.ScheduleNotification(OptimizeShowTime(genericNotificationTimings[1]),
-                                                  Strings.Instance.GetString(npcNamesIds[testId % npcNamesIds.Length]),
-                                                  Strings.Instance.GetString(genericNotificationsIds[testId++ % genericNotificationsIds.Length]),
+                                                  Strings.Instance.GetString(npcNamesIds[genericId % npcNamesIds.Length]),
+                                                  Strings.Instance.GetString(genericNotificationsIds[genericId++ % genericNotificationsIds.Length]),
                                                   NotificationId.Retention3);
 
         NotificationsWrapper.ScheduleNotification(OptimizeShowTime(genericNotificationTimings[2]),
-                                                  Strings.Instance.GetString(npcNamesIds[testId % npcNamesIds.Length]),
-                                                  Strings.Instance.GetString(genericNotificationsIds[testId++ % genericNotificationsIds.Length]),
+                                                  Strings.Instance.GetString(npcNamesIds[genericId % npcNamesIds.Length]),
+                                                  Strings.Instance.GetString(genericNotificationsIds[genericId++ % genericNotificationsIds.Length]),
                                                   NotificationId.Retention7);
 
         NotificationsWrapper.ScheduleNotification(OptimizeShowTime(genericNotificationTimings[3]),
-                                                  Strings.Instance.GetString(npcNamesIds[testId % npcNamesIds.Length]),
-                                                  Strings.Instance.GetString(genericNotificationsIds[testId++ % genericNotificationsIds.Length]),
+                                                  Strings.Instance.GetString(npcNamesIds[genericId % npcNamesIds.Length]),
+                                                  Strings.Instance.GetString(genericNotificationsIds[genericId++ % genericNotificationsIds.Length]),
                                                   NotificationId.Retention14);
 
         NotificationsWrapper.ScheduleNotification(OptimizeShowTime(genericNotificationTimings[4]),
-                              Strings.Instance.GetString(npcNamesIds[testId % npcNamesIds.Length]),
-                              Strings.Instance.GetString(genericNotificationsIds[testId++ % genericNotificationsIds.Length]),
+                              Strings.Instance.GetString(npcNamesIds[genericId % npcNamesIds.Length]),
+                              Strings.Instance.GetString(genericNotificationsIds[genericId++ % genericNotificationsIds.Length]),
                               NotificationId.Retention28);
 
         NotificationsWrapper.ScheduleNotification(OptimizeShowTime(genericNotificationTimings[5]),
-                                                  Strings.Instance.GetString(npcNamesIds[testId % npcNamesIds.Length]),
-                                                  Strings.Instance.GetString(genericNotificationsIds[testId++ % genericNotificationsIds.Length]),
+                                                  Strings.Instance.GetString(npcNamesIds[genericId % npcNamesIds.Length]),
+                                                  Strings.Instance.GetString(genericNotificationsIds[genericId++ % genericNotificationsIds.Length]),
                                                   NotificationId.Retention365);
         
         //Don't show this if we are not in game.
