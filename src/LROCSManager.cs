@@ -21,7 +21,7 @@ public class LROCSManager : MonoBehaviour {
     /// 0 means lroc2 is active and 1 means lroc3; it keeps each switch and its event from firing
     /// more than once.
     /// </summary>
-    int flag = 0;
+    int activeLrocIndex = 0;
 
 	void Start() {
 		lroc2.Activate();
@@ -37,22 +37,22 @@ public class LROCSManager : MonoBehaviour {
         // The gap between -8 and -6.5 and the direction checks keep the switch from flipping back
         // and forth near one point.
         if(lroc2.GetPosition().z > -8f && lroc2.GetDeltaZ() > 0) {
-			if(flag == 0) {
+			if(activeLrocIndex == 0) {
 				pathLroc2.color = inactivePathColor;
 				pathLroc3.color = activePathColor;
 				lroc2.Deactivate();
 				lroc3.Activate();
-                flag = 1;
+                activeLrocIndex = 1;
 
 				EventManager.Instance.BroadcastEvent("OnTransmissionChangedToLROC03");
 			}
         }
-        else if(lroc2.GetPosition().z < -6.5f && lroc2.GetDeltaZ() < 0 && flag == 1) {
+        else if(lroc2.GetPosition().z < -6.5f && lroc2.GetDeltaZ() < 0 && activeLrocIndex == 1) {
             pathLroc2.color = activePathColor;
             pathLroc3.color = inactivePathColor;
             lroc2.Activate();
             lroc3.Deactivate();
-            flag = 0;
+            activeLrocIndex = 0;
 
 			EventManager.Instance.BroadcastEvent("OnTransmissionChangedToLROC02");
         }
