@@ -9,7 +9,7 @@ public class AnimatedDistanceManager : MonoBehaviour {
 	/// Timer used as a counter that starts near 5000 and changes at scale 145; only its whole part
 	/// is shown.
 	/// </summary>
-	Timer speed = Timer.NewTimer();
+	Timer distance = Timer.NewTimer();
 
 	string metersText = string.Empty;
 
@@ -19,18 +19,18 @@ public class AnimatedDistanceManager : MonoBehaviour {
 	}
 
 	void OnEnable() {
-		speed.Reset(Utils.RandInt(5000, 5020));
-		speed.SetScale(145);
+		distance.Reset(Utils.RandInt(5000, 5020));
+		distance.SetScale(145);
 
 		// Called at once so the text is right on the first frame.
 		Update();
 	}
 
 	void Update() {
-		int speedTmp = (int) speed.GetCurrentValue();
+		int meters = (int) distance.GetCurrentValue();
 
 		if (null != distanceText) {
-			distanceText.SetText("" + speedTmp + metersText);
+			distanceText.SetText("" + meters + metersText);
 		}
 	}
 }

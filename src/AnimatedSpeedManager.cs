@@ -7,13 +7,13 @@ using TMPro;
 /// </summary>
 public class AnimatedSpeedManager : MonoBehaviour {
 
-	private TextMeshProUGUI fuelText;
+	private TextMeshProUGUI speedText;
 
 	Timer speed = Timer.NewTimer();
 
 	// Use this for initialization
 	void Start () {
-		fuelText = GetComponent<TextMeshProUGUI>();
+		speedText = GetComponent<TextMeshProUGUI>();
 	
 	}
 
@@ -28,10 +28,10 @@ public class AnimatedSpeedManager : MonoBehaviour {
 
 	void Update() {
 
-		int val = (int)speed.GetCurrentValue();
+		int speedValue = (int)speed.GetCurrentValue();
 
-		if(null != fuelText) {
-			fuelText.SetText("0" + val.ToString());
+		if(null != speedText) {
+			speedText.SetText("0" + speedValue.ToString());
 		}
 	}
 
