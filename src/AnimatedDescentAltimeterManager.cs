@@ -66,9 +66,9 @@ public class AnimatedDescentAltimeterManager : MonoBehaviour {
 		}
 		
 		// Example: an offset of 85 gives 820 - 100 = 720.
-		int heightLerp = currentAltimeterHeightStart - (int)(currentAltimeterScaleCoeff * rectTransform.anchoredPosition.y);
+		int currentHeight = currentAltimeterHeightStart - (int)(currentAltimeterScaleCoeff * rectTransform.anchoredPosition.y);
 
-		currentAltimeterHeight.SetText(heightLerp.ToString());
+		currentAltimeterHeight.SetText(currentHeight.ToString());
 
 		prevCameraPos = descentCamera.gameObject.transform.position;
 	}
