@@ -34,8 +34,8 @@ public class TransmissionViewCameraManager : MonoBehaviour
     private float highUltraMaxVignetteIntensity = 0.48f;
 
     private bool lrocChangeInProgress = false;
-    private Coroutine coroutineChangeToLrocFalse;
-    private Coroutine coroutineChangeToLrocTrue;
+    private Coroutine coroutineChangeToLroc03;
+    private Coroutine coroutineChangeToLroc02;
 
     private void Awake()
     {
@@ -79,8 +79,8 @@ public class TransmissionViewCameraManager : MonoBehaviour
         // Completing jumps the field of view to the last step, fieldOfView.
         fovAnimationSequence.Complete();
 
-        StopCoroutineChangeToLrocFalse();
-        StopCoroutineChangeToLrocTrue();
+        StopCoroutineChangeToLroc03();
+        StopCoroutineChangeToLroc02();
 
         // A change cut short leaves the frame rate lowered and the skybox camera held on.
         if (lrocChangeInProgress)
@@ -90,21 +90,21 @@ public class TransmissionViewCameraManager : MonoBehaviour
         }
     }
 
-    private void StopCoroutineChangeToLrocFalse()
+    private void StopCoroutineChangeToLroc03()
     {
-        if (coroutineChangeToLrocFalse != null)
+        if (coroutineChangeToLroc03 != null)
         {
-            StopCoroutine(coroutineChangeToLrocFalse);
-            coroutineChangeToLrocFalse = null;
+            StopCoroutine(coroutineChangeToLroc03);
+            coroutineChangeToLroc03 = null;
         }
     }
 
-    private void StopCoroutineChangeToLrocTrue()
+    private void StopCoroutineChangeToLroc02()
     {
-        if (coroutineChangeToLrocTrue != null)
+        if (coroutineChangeToLroc02 != null)
         {
-            StopCoroutine(coroutineChangeToLrocTrue);
-            coroutineChangeToLrocTrue = null;
+            StopCoroutine(coroutineChangeToLroc02);
+            coroutineChangeToLroc02 = null;
         }
     }
 
@@ -210,14 +210,14 @@ public class TransmissionViewCameraManager : MonoBehaviour
     /// </summary>
     private void OnTransmissionChangedToLROC02()
     {
-        StopCoroutineChangeToLrocTrue();
-        coroutineChangeToLrocTrue = StartCoroutine(ChangeToLROC(true));
+        StopCoroutineChangeToLroc02();
+        coroutineChangeToLroc02 = StartCoroutine(ChangeToLROC(true));
     }
 
     private void OnTransmissionChangedToLROC03()
     {
-        StopCoroutineChangeToLrocFalse();
-        coroutineChangeToLrocFalse = StartCoroutine(ChangeToLROC(false));
+        StopCoroutineChangeToLroc03();
+        coroutineChangeToLroc03 = StartCoroutine(ChangeToLROC(false));
     }
 
     IEnumerator ChangeToLROC(bool _lroc02)
