@@ -13,10 +13,6 @@ public class AnimatedFluxDensity : MonoBehaviour
 	Timer flux = Timer.NewTimer();
 	Timer fluxReset = Timer.NewTimer();
 
-	public AnimatedFluxDensity()
-	{
-	}
-
 	private void Start()
 	{
 		fluxText = GetComponent<TMPro.TextMeshProUGUI>();
@@ -43,7 +39,7 @@ public class AnimatedFluxDensity : MonoBehaviour
 		}
 
 		// Start runs after OnEnable, so fluxText can still be unset here.
-		if (!!fluxText)
+		if (fluxText)
 			fluxText.SetText(flux.GetCurrentValue().ToString("n2") + " " + Strings.Instance.GetString("jansky"));
 	}
 }
