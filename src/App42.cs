@@ -229,8 +229,7 @@ public class App42 : MonoBehaviour
 
 	public bool IsBusy()
 	{
-		// Equal to customCodeSemaphore.
-		return ( true == customCodeSemaphore);
+		return customCodeSemaphore;
 	}
 
 	//

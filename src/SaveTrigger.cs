@@ -8,7 +8,7 @@ public class SaveTrigger : MonoBehaviour
 
     private void Awake()
     {
-	    // A zero index, the Low setting or under 512 MB of RAM shrinks the kept history to 16
+	    // The Minimal or Low setting, or under 512 MB of RAM shrinks the kept history to 16
 	    // entries.
 	    if (QualityIndex.Instance.GetIndex() == QualityIndexType.Minimal ||
 	        (QualityIndex.Instance.GetIndex() == QualityIndexType.Low) ||
